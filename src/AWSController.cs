@@ -1,0 +1,287 @@
+using System.Collections;
+using System.IO;
+using System.Net;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
+using UnityEngine;
+using UnityEngine.UI;
+using Newtonsoft.Json;
+using System.ComponentModel;
+
+public class AWSController : Singleton<AWSController> {
+    [Header ("AWS Url")] public string CloudfontUUL = "https://cdn.songs.example/";
+    public string MetaCollectionURL = "https://cdn.songs.example/MetaCollection.json";
+    public string SongListSrvURL = "https://cdn.songs.example/SongListSrv.json";
+    public string AWSSongURL = "https://cdn.songs.example/Songs/";
+    public string songSavePath = "/Data/Songs/MP3/";
+    public string dataSavePath = "/Data/Songs/Json/";
+    public string songExtent = ".mp3";
+    public string dataExtent = ".json";
+
+    [Range (0, 10000)]
+    public float timeOut;
+
+    [Header ("UI")]
+    public GameObject Notify;
+
+    public GameObject Loading;
+
+    [Header ("Audio Source")]
+    public AudioSource audioSource;
+
+    private float timer = 0;
+    private float timeRefresh = 0;
+    private WebClient webClient;
+    private WebClient webClient1;
+
+    // download
+    public bool downloadingMp3 = false;
+    public bool downloadingJson = false;
+    private Transform tmpTransform;
+
+    private bool callDone;
+    private bool callFailed;
+    private int index;
+    private int progress;
+    void Start () {
+        Invoke ("InitCertificate", 3f);
+    }
+
+    // certification validate
+    private void InitCertificate () {
+        ServicePointManager.ServerCertificateValidationCallback =
+            delegate (System.Object a,
+                X509Certificate b,
+                X509Chain c,
+                System.Net.Security.SslPolicyErrors d) { return d == System.Net.Security.SslPolicyErrors.None; };
+    }
+
+    // DownloadSongnData
+    public void DownloadSongnData (string songname, Transform trans) {
+        bool onInternet = CheckInternet ();
+        if (!onInternet) {
+            ShowNotify ("Please Check Your Internet Connection ");
+            return;
+        }
+        //如果 文件存在则直接读取
+	    if (File.Exists (Application.persistentDataPath + songSavePath + songname + songExtent) &&
+	        File.Exists (Application.persistentDataPath + dataSavePath + songname + dataExtent)) {
+	        //主菜单开始播放歌曲
+	        if (!GameSetting.Music)
+	            return;
+	        StartCoroutine (LoadClip (songname));
+	    }
+	    else if (!downloadingMp3 && !downloadingJson) {
+            timer = -1;
+            downloadingMp3 = true;
+            downloadingJson = true;
+            callDone = true;
+            callFailed = true;
+
+            tmpTransform = trans;
+
+            // download music
+            webClient = new WebClient ();
+            if (!File.Exists (Application.persistentDataPath + songSavePath)) {
+                Directory.CreateDirectory (Application.persistentDataPath + songSavePath);
+            }
+            webClient.DownloadFileAsync (
+                new System.Uri (AWSSongURL + songname + songExtent),
+                Application.persistentDataPath + songSavePath + songname + songExtent);
+            webClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler (ProgressChanged);
+            webClient.DownloadFileCompleted += new AsyncCompletedEventHandler (Completed);
+
+            // download data
+            webClient1 = new WebClient ();
+            if (!File.Exists (Application.persistentDataPath + dataSavePath)) {
+                Directory.CreateDirectory (Application.persistentDataPath + dataSavePath);
+            }
+            webClient1.DownloadFileAsync (new System.Uri (AWSSongURL + songname + dataExtent),
+                Application.persistentDataPath + dataSavePath + songname + dataExtent);
+            webClient1.DownloadProgressChanged += new DownloadProgressChangedEventHandler (ProgressChanged1);
+            webClient1.DownloadFileCompleted += new AsyncCompletedEventHandler (Completed1);
+        }
+    }
+
+    // 显示进度条范例
+    public void DownloadSongnData (string songname, int songindex) {
+        bool onInternet = CheckInternet ();
+        if (!onInternet) {
+            ShowNotify ("Please Check Your Internet Connection ");
+            return;
+        }
+        timer = -1;
+        downloadingMp3 = true;
+        downloadingJson = true;
+        callDone = true;
+        callFailed = true;
+        index = songindex;
+
+        // download music
+        webClient = new WebClient ();
+        if (!File.Exists (Application.persistentDataPath + songSavePath)) {
+            Directory.CreateDirectory (Application.persistentDataPath + songSavePath);
+        }
+        webClient.DownloadFileAsync (new System.Uri (AWSSongURL + songname + songExtent),
+            Application.persistentDataPath + songSavePath + songname + songExtent);
+        webClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler (ProgressChanged);
+        webClient.DownloadFileCompleted += new AsyncCompletedEventHandler (Completed);
+
+        // download data
+        webClient1 = new WebClient ();
+        if (!File.Exists (Application.persistentDataPath + dataSavePath)) {
+            Directory.CreateDirectory (Application.persistentDataPath + dataSavePath);
+        }
+        webClient1.DownloadFileAsync (new System.Uri (AWSSongURL + songname + dataExtent),
+            Application.persistentDataPath + dataSavePath + songname + dataExtent);
+        webClient1.DownloadProgressChanged += new DownloadProgressChangedEventHandler (ProgressChanged1);
+        webClient1.DownloadFileCompleted += new AsyncCompletedEventHandler (Completed1);
+    }
+
+    public MetaCollection GetMetaCollection () {
+        WebClient web = new WebClient ();
+        MetaCollection collections = JsonConvert.DeserializeObject<MetaCollection> (web.DownloadString (MetaCollectionURL));
+        return collections;
+    }
+
+    public SongListSrvs GetSongListSrv () {
+        WebClient web = new WebClient ();
+        SongListSrvs collections = JsonConvert.DeserializeObject<SongListSrvs> (web.DownloadString (SongListSrvURL));
+        return collections;
+    }
+
+    public void GetStringAsync (string url, System.Action action) {
+        WebClient web = new WebClient ();
+        web.DownloadStringAsync (new System.Uri (url));
+        web.DownloadFileCompleted += delegate (object sender, AsyncCompletedEventArgs e) {
+            action += SetString;
+        };
+    }
+
+    private void SetString () {
+        print ("download async completed ");
+    }
+
+    // download music
+    public void ProgressChanged (object sender, DownloadProgressChangedEventArgs args) {
+        downloadingMp3 = true;
+        progress = args.ProgressPercentage;
+    }
+
+    public void Completed (object sender, AsyncCompletedEventArgs args) {
+        downloadingMp3 = false;
+    }
+
+    // download json
+    public void ProgressChanged1 (object sender, DownloadProgressChangedEventArgs args) {
+        downloadingJson = true;
+    }
+
+    public void Completed1 (object sender, AsyncCompletedEventArgs args) {
+        downloadingJson = false;
+    }
+
+    void Update () {
+        if (downloadingMp3 || downloadingJson) {
+            timer += Time.deltaTime;
+        }
+
+        if (timer < timeOut && callDone && !downloadingMp3 && !downloadingJson) {
+            timer = 0;
+            DownloadDoneHandle ();
+        } else if (downloadingMp3 || downloadingJson) {
+            if (!CheckInternet ()) {
+                if (callFailed) {
+                    PreGameDownloading.Instance.ShowError ("Please Check Your Network Connection");
+                    DownloadFailedHandle ();
+                }
+            } else {
+                if (progress >= 95 && downloadingJson)
+                    PreGameDownloading.Instance.ShowProgress (95);
+                else
+                    PreGameDownloading.Instance.ShowProgress (progress);
+                DownloadingHandle ();
+            }
+        }
+    }
+
+    private void DownloadDoneHandle () {
+        callDone = false;
+
+        UserData _UserData = DataManager.Instance._UserData;
+        if (GameController.Instance._SceneUI == SceneUI.Menu) {
+            if (tmpTransform != null) {
+                tmpTransform.GetComponent<Image> ().color = new Color32 (255, 255, 255, 255);
+                tmpTransform.GetChild (1).gameObject.SetActive (false);
+            }
+        } else if (GameController.Instance._SceneUI == SceneUI.Downloading) {
+            GameController.Instance.ChangeScene ("Game");
+            _UserData.heart--;
+            DataManager.Instance.SaveHeartCounter (System.DateTime.Now.AddSeconds (GameSetting.TimeWaitHeart).ToString ());
+        }
+        _UserData.songList[index].downloaded = true;
+        DataManager.Instance.SaveData (_UserData, DataManager.Instance.UserDataFile);
+    }
+
+    private void DownloadingHandle () {
+        if (tmpTransform != null) {
+            tmpTransform.GetComponent<Image> ().color = new Color32 (255, 255, 255, 50);
+            tmpTransform.GetChild (1).gameObject.SetActive (true);
+        }
+    }
+
+    private void DownloadFailedHandle () {
+        callFailed = false;
+        if (tmpTransform != null) {
+            tmpTransform.GetComponent<Image> ().color = new Color32 (255, 255, 255, 255);
+            tmpTransform.GetChild (1).gameObject.SetActive (false);
+        }
+
+        GameController.Instance.ChangeScene ("Menu");
+        ShowNotify ("Error, Try Again Later");
+    }
+
+    IEnumerator LoadClip (string songname) {
+        string path = "file://" + Application.persistentDataPath + "/Data/Songs/MP3/" + songname + ".mp3";
+        WWW www = new WWW (path);
+        yield return www;
+        if (!string.IsNullOrEmpty (www.error)) {
+            print (www.error);
+        } else {
+            audioSource.clip = www.GetAudioClipCompressed ();
+            audioSource.Play ();
+        }
+        StopAllCoroutines ();
+        StartCoroutine (Replay ());
+    }
+
+    public IEnumerator Replay () {
+        yield return new WaitForSeconds (15f);
+        audioSource.volume = 1;
+        audioSource.time = 1f;
+        if (GameSetting.Music)
+            audioSource.Play ();
+    }
+    public void ShowNotify (string str) {
+        Notify.SetActive (true);
+        Notify.GetComponentInChildren<Text> ().text = str;
+        Invoke ("HideNotify", 1f);
+    }
+
+    private void HideNotify () {
+        Notify.GetComponentInChildren<Text> ().text = string.Empty;
+        Notify.SetActive (false);
+    }
+
+    bool CheckInternet () {
+        if (Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork)
+	    {
+	        return true;
+	    }
+        else if (Application.internetReachability == NetworkReachability.ReachableViaLocalAreaNetwork)
+	    {
+	        return true;
+	    }
+        return false;
+    }
+}

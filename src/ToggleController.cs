@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class ToggleController : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+
+    void Update()
+    {
+
+    }
+}
