@@ -1,16 +1,10 @@
-using DG.Tweening;
 using UnityEngine;
-using TMPro;
 using System.Collections.Generic;
 using System.Collections;
 using Newtonsoft.Json;
 using System.IO;
 using Evvezo.Utils;
-using Stores;
 using System;
-using CI.QuickSave;
-using UniRx;
-using Evvezo.Downloader;
 
 public class DataManager : Singleton<DataManager>
 {
@@ -105,6 +99,7 @@ public class DataManager : Singleton<DataManager>
             Singleton<UIManager>.Instance.ShowListBar(ShopData.BlockBar);
             Singleton<UIManager>.Instance.ShowListBackground(ShopData.Background);
         }
+        HeartCounter();
         // Show General UI Info
         Singleton<UIManager>.Instance.ShowPlayerData(this.UserData);
 
@@ -155,6 +150,23 @@ public class DataManager : Singleton<DataManager>
     }
 
     void SaveTime() => SaveHeartCounter(oldTime.ToString());
+
+    /// <summary>
+    /// Once the profile is loaded, shows the time to the next heart and adds it when due, until the
+    /// hearts reach MaximumHeart.
+    /// </summary>
+    void Update()
+    {
+        if (UserData == null) return;
+        if (UserData.heart >= GameSetting.MaximumHeart)
+        {
+            Singleton<UIManager>.Instance.HideHeartTimer();
+            return;
+        }
+        timespan = nextTime - DateTime.Now;
+        Singleton<UIManager>.Instance.SetHeartTimer(timespan.ToString(@"mm\:ss"));
+        if (timespan.Ticks <= 0) AddHeartByTime();
+    }
 
     // Meta-collection feature
     IEnumerator MetaCollectionChecker()
@@ -877,7 +889,7 @@ public class TipJson
 public static class GameConstant
 {
     // Constant ==> Key save Local data
-    public static string heartTimer;
+    public static string heartTimer = "htimer";
     public static string musicVolumn = "musicvolumn";
     public static string soundVolumn = "soundvolumn";
     public static string dailyTimer = "dtimer";

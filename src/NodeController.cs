@@ -65,7 +65,7 @@ public class NodeController : MonoBehaviour
             }
             return;
         }
-        if (Singleton<PianoController>.Instance._gameState == GameState.Play)
+        if (Singleton<PianoController>.Instance._gameState == GameState.Playing)
         {
             if (transform.position.y <= GameSetting.GameHeight)
             {

@@ -35,7 +35,7 @@ public class NodeGiftController : MonoBehaviour
             }
             return;
         }
-        if (Singleton<PianoController>.Instance._gameState == GameState.Play)
+        if (Singleton<PianoController>.Instance._gameState == GameState.Playing)
         {
             if (transform.position.y <= GameSetting.GameHeight + 1f)
             {
