@@ -442,6 +442,7 @@ public class DataManager : Singleton<DataManager>
             var jsonData = JsonConvert.SerializeObject(UserData);
             StartCoroutine(WriteFileAsync(filepath, jsonData, UserDataFile, SaveType.UserData));
             SongList = UserData.songList;
+            PreLoadSongData.Instance.WriteData();
         }
         else
         {

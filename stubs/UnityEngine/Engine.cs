@@ -27,6 +27,7 @@ namespace UnityEngine
         /// <summary>Forgets the previous scene and holds lifecycle calls until StartScene.</summary>
         public static void LoadScene()
         {
+            foreach (var go in objects.Where(g => g.transform.parent is null).ToList()) DestroyNow(go);
             objects.Clear(); coroutines.Clear(); invokes.Clear(); later.Clear(); toDestroy.Clear();
             Time.Reset();
             Input.Release();

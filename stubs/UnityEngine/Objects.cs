@@ -174,6 +174,7 @@ namespace UnityEngine
             parentTransform?.children.Remove(this);
             parentTransform = newParent;
             newParent?.children.Add(this);
+            if (newParent is not null && newParent.gameObject.isPrefab) Engine.MakePrefab(gameObject);
             if (worldPositionStays) position = world;
             Engine.Refresh(gameObject);
         }
