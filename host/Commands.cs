@@ -25,7 +25,7 @@ public static class Commands
                 return Click(string.Join(" ", words.Skip(1)));
             case "slide":
                 var slider = Find<Slider>(words[1]);
-                if (slider is null) return "no slider " + words[1];
+                if (slider is null) return "no slider " + words[1] + "\n";
                 slider.value = Number(2);
                 return string.Empty;
             case "key":
@@ -47,7 +47,7 @@ public static class Commands
                 Application.Quit();
                 return string.Empty;
             default:
-                return "unknown command: " + line;
+                return "unknown command: " + line + "\n";
         }
     }
 
@@ -64,7 +64,7 @@ public static class Commands
             GUI.Click(path);
             return string.Empty;
         }
-        return "no button " + path;
+        return "no button " + path + "\n";
     }
 
     static IEnumerable<GameObject> Roots() => Engine.SceneObjects().Where(g => g.transform.parent is null);
