@@ -268,6 +268,8 @@ public static class SceneBuilder
         piano.btnReplay = Button("btnReplay", gameoverButtons.transform);
         piano.btnShare = Button("btnShare", gameoverButtons.transform);
         Fill(piano, piano.panelGameover.transform, "Gameover");
+        piano.txtGameover.text = "Game Over";
+        piano.txtTryAgain.text = "Try again";
         piano.panelGamewin = Go("panelGamewin", game);
         var best = Go("BestPanel", piano.panelGamewin.transform);
         best.AddComponent<Image>();
