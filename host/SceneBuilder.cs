@@ -283,8 +283,6 @@ public static class SceneBuilder
         piano.panelReward = Go("panelReward", piano.panelGamewin.transform);
         Fill(piano, piano.panelReward.transform, "Reward");
         Fill(piano, piano.UI.transform);
-        piano.txtGameover.text = "Game Over";
-        piano.txtTryAgain.text = "Try again";
         piano.txtCongrat.text = "Congratulations!";
         piano.textStart.text = "Start!";
         piano.textEndless.text = "Endless mode: faster and faster";
