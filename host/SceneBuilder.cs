@@ -340,7 +340,7 @@ public static class SceneBuilder
     static void BuildTutorial(Transform tutorialScreen, Transform downloadingScreen)
     {
         var tutorial = Go("TutorialController").AddComponent<TutorialController>();
-        tutorial.source = tutorial.gameObject.AddComponent<AudioSource>();
+        tutorial.source = tutorialScreen.gameObject.AddComponent<AudioSource>();
         tutorial.source.clip = Resources.Load<AudioClip>("Music/Accomplishments");
         Fill(tutorial, tutorialScreen);
         tutorial.Skip.transform.SetParent(tutorial.Tutorial.transform);

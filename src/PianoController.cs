@@ -389,6 +389,7 @@ public class PianoController : Singleton<PianoController>
             AudioController.Instance.PlaySound1();
             if (restartable)
             {
+                ReplayGame();
                 if (!GameSetting.SongName.Equals("Accomplishments") && !data.removeads)
                 AdsService.Instance.ShowInterstitialAds();
                 restartable = false;
@@ -431,6 +432,7 @@ public class PianoController : Singleton<PianoController>
             AudioController.Instance.PlaySound1();
             if (restartable)
             {
+                ReplayGame();
                 if (!GameSetting.SongName.Equals("Accomplishments") && !data.removeads)
                 AdsService.Instance.ShowInterstitialAds();
                 restartable = false;

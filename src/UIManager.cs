@@ -1117,9 +1117,10 @@ public class UIManager : Singleton<UIManager>
             Loading.SetActive(true);
             animator.enabled = true;
             StartCoroutine(LoadGameSceneAsync());
-            // The user data and the heart counter are saved before the scene switch, which
-            // LoadGameSceneAsync delays by 2 seconds. The next refill time is now plus
-            // TimeWaitHeart seconds.
+            // A heart is spent, and the user data and the heart counter are saved before the scene
+            // switch, which LoadGameSceneAsync delays by 2 seconds. The next refill time is now
+            // plus TimeWaitHeart seconds.
+            data.heart--;
             Singleton<DataManager>.Instance.SaveData(data, Singleton<DataManager>.Instance.UserDataFile);
             Singleton<DataManager>.Instance.SaveHeartCounter(DateTime.Now.AddSeconds(GameSetting.TimeWaitHeart).ToString());
         }
@@ -1184,6 +1185,7 @@ public class UIManager : Singleton<UIManager>
                         Loading.SetActive(true);
                         animator.enabled = true;
                         StartCoroutine(LoadGameSceneAsync());
+                        data.heart--;
                         Singleton<DataManager>.Instance.SaveData(data, Singleton<DataManager>.Instance.UserDataFile);
                         Singleton<DataManager>.Instance.SaveHeartCounter(DateTime.Now.AddSeconds(GameSetting.TimeWaitHeart).ToString());
                     }

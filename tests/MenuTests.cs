@@ -202,6 +202,7 @@ public class MenuTests : GameTest, IDisposable
         Assert.False(Menu.source.isPlaying);
         Assert.Contains(Text("Menu/Loading/txtTips"), JsonConvert.DeserializeObject<ListTips>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Data/Tips.json"))).Tips.Select(t => t.content));
         Assert.Equal(SceneUI.Menu, Screen);
+        Assert.Equal(4, Saved.heart);
         Wait(1.1f);
         Assert.Equal(SceneUI.Game, Screen);
         Assert.Equal("JustBe", Piano.audioSource.clip.name);

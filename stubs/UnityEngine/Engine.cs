@@ -111,6 +111,7 @@ namespace UnityEngine
                 Message(b, live ? "OnEnable" : "OnDisable");
             }
             if (!active) foreach (var b in go.components.OfType<MonoBehaviour>()) StopCoroutines(b);
+            foreach (var source in go.components.OfType<AudioSource>().Where(a => !active || !a.enabled)) source.Stop();
             foreach (Transform child in go.transform) Refresh(child.gameObject);
         }
 
