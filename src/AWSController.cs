@@ -79,6 +79,7 @@ public class AWSController : Singleton<AWSController> {
             callFailed = true;
 
             tmpTransform = trans;
+            index = DataManager.Instance._UserData.songList.FindIndex (s => s.song == songname);
 
             // download music
             webClient = new WebClient ();
