@@ -41,6 +41,7 @@ public class AWSController : Singleton<AWSController> {
 
     private bool callDone;
     private bool callFailed;
+    private bool failed;
     private int index;
     private int progress;
     void Start () {
@@ -170,6 +171,7 @@ public class AWSController : Singleton<AWSController> {
     }
 
     public void Completed (object sender, AsyncCompletedEventArgs args) {
+        if (args.Error != null) failed = true;
         downloadingMp3 = false;
     }
 
@@ -179,6 +181,7 @@ public class AWSController : Singleton<AWSController> {
     }
 
     public void Completed1 (object sender, AsyncCompletedEventArgs args) {
+        if (args.Error != null) failed = true;
         downloadingJson = false;
     }
 
@@ -208,6 +211,13 @@ public class AWSController : Singleton<AWSController> {
 
     private void DownloadDoneHandle () {
         callDone = false;
+        // A download that ended in an error (e.g. a 404) fails as a lost connection does, once.
+        if (failed) {
+            failed = false;
+            if (callFailed)
+                DownloadFailedHandle ();
+            return;
+        }
 
         UserData _UserData = DataManager.Instance._UserData;
         if (GameController.Instance._SceneUI == SceneUI.Menu) {
