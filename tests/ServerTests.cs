@@ -177,7 +177,7 @@ public class ServerTests : GameTest, IDisposable
         Assert.False(User.songList[3].downloaded);
         if (failure == "network lost")
         {
-            Assert.True(Task.Run(() => File.WriteAllText(slowFile, "")).Wait(5000));
+            Release(slowFile);
             Until(() => !Singleton<AWSController>.Instance.downloadingMp3, 20);
         }
     }
@@ -284,6 +284,9 @@ public class ServerTests : GameTest, IDisposable
 
     [DllImport("libc", SetLastError = true)]
     static extern int mkfifo(string path, int mode);
+
+    /// <summary>Lets the server's read of a FIFO end (at once if it waits, within 5 s otherwise).</summary>
+    static void Release(string fifo) => Assert.True(Task.Run(() => File.WriteAllText(fifo, "")).Wait(5000));
 
     static void SignOut() => typeof(Facebook.Unity.AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);
 
