@@ -41,7 +41,6 @@ public class AWSController : Singleton<AWSController> {
 
     private bool callDone;
     private bool callFailed;
-    private bool failed;
     private int index;
     private int progress;
     void Start () {
@@ -171,7 +170,6 @@ public class AWSController : Singleton<AWSController> {
     }
 
     public void Completed (object sender, AsyncCompletedEventArgs args) {
-        if (args.Error != null) failed = true;
         downloadingMp3 = false;
     }
 
@@ -181,7 +179,6 @@ public class AWSController : Singleton<AWSController> {
     }
 
     public void Completed1 (object sender, AsyncCompletedEventArgs args) {
-        if (args.Error != null) failed = true;
         downloadingJson = false;
     }
 
@@ -211,13 +208,6 @@ public class AWSController : Singleton<AWSController> {
 
     private void DownloadDoneHandle () {
         callDone = false;
-        // A download that ended in an error (e.g. a 404) fails as a lost connection does, once.
-        if (failed) {
-            failed = false;
-            if (callFailed)
-                DownloadFailedHandle ();
-            return;
-        }
 
         UserData _UserData = DataManager.Instance._UserData;
         if (GameController.Instance._SceneUI == SceneUI.Menu) {
