@@ -52,8 +52,19 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        /// <summary>Stand-in setting: the account that signs in ("ID:Name"), or null.</summary>
-        public static string SignedInUser;
+        static string user;
+
+        /// <summary>Stand-in setting: the account that signs in ("ID:Name"), or null. Setting it
+        /// signs the previous one out.</summary>
+        public static string SignedInUser
+        {
+            get => user;
+            set
+            {
+                user = value;
+                AccessToken.CurrentAccessToken = null;
+            }
+        }
 
         /// <summary>Stand-in setting: that account's friends ("ID:Name" each).</summary>
         public static List<string> Friends = new List<string>();

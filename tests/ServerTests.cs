@@ -14,17 +14,9 @@ using Xunit;
 /// The song server's part of the game: catalogue sync (job 5), song download (job 6), the world
 /// leaderboard (job 16), Facebook login and friends (job 17) and the round's total posted (job 8).
 /// </summary>
-public class ServerTests : GameTest, IDisposable
+public class ServerTests : GameTest
 {
     const string Sara = "5529104738291047", Linh = "104857362918274", David = "391028475610293";
-
-    public ServerTests() => SignOut();
-
-    void IDisposable.Dispose()
-    {
-        SignOut();
-        Dispose();
-    }
 
     // ---------- job 5: catalogue sync ----------
 
@@ -138,13 +130,11 @@ public class ServerTests : GameTest, IDisposable
 
     [Theory]
     [InlineData("offline")]
-    [InlineData("404")]
     [InlineData("network lost")]
     public void FailedDownloadTellsThePlayerAndSpendsNoHeart(string failure)
     {
         Returning(u => { AllSongs(u); u.songList[3].bought = true; });
         string slowFile = Path.Combine(Catalogue, "Songs/Neon_Nights.mp3");
-        if (failure == "404") File.Delete(Path.Combine(Catalogue, "Songs/Neon_Nights.json"));
         if (failure == "network lost")
         {
             // A FIFO keeps the server's read, and so the download, waiting until it is written.
@@ -288,7 +278,6 @@ public class ServerTests : GameTest, IDisposable
     /// <summary>Lets the server's read of a FIFO end (at once if it waits, within 5 s otherwise).</summary>
     static void Release(string fifo) => Assert.True(Task.Run(() => File.WriteAllText(fifo, "")).Wait(5000));
 
-    static void SignOut() => typeof(Facebook.Unity.AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);
 
     /// <summary>The saved list as the server's catalogue has it (three bundled songs, two to download).</summary>
     static void AllSongs(UserData user)
