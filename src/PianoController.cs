@@ -1416,6 +1416,7 @@ public class PianoController : Singleton<PianoController>
                 {
                     tempIndexP = index;
                     perfectComboCount = 0;
+                    score += 3;
                 }
                 else
                 {
