@@ -1900,8 +1900,7 @@ public class PianoController : Singleton<PianoController>
             data.diamond += 5;
         }
 
-        // A gift adds 10 gems to this win's amount. data.diamond then gains the combined value, on
-        // top of the amount already added.
+        // A gift adds 10 gems to this win's amount and to data.diamond.
         if (GameSetting.Gift)
         {
             int random = 1;
@@ -1916,7 +1915,7 @@ public class PianoController : Singleton<PianoController>
                 diamond += 10;
                 rewardDiamond += 10;
                 txtReward.text = " + " + diamond;
-                data.diamond += diamond;
+                data.diamond += 10;
             }
             GameSetting.Gift = false;
         }
