@@ -1723,6 +1723,7 @@ public class PianoController : Singleton<PianoController>
         }
         SaveScore(score, ratio);
         // Stars: 80% or more gives 3, 31 to 79% gives 2, 2 to 30% gives 1, and 0 or 1% gives none.
+        star = 0;
         if (ratio >= 80)
         {
             StartCoroutine(SetStar(3));
