@@ -1118,10 +1118,10 @@ public class PianoController : Singleton<PianoController>
     void EndlessMode()
     {
         // A time scale of exactly 1 means the normal pass just ended, so the normal-mode score and
-        // perfect count are stored before the sped-up loops.
+        // the perfects on the song's notes are stored before the sped-up loops.
         if (Time.timeScale.Equals(1))
         {
-            GameSetting.PerfectInNornamMode = perfect;
+            GameSetting.PerfectInNornamMode = currentPerfect;
             GameSetting.ScoreInNormalMode = score;
         }
         SceneEnable();
