@@ -1940,7 +1940,7 @@ public class PianoController : Singleton<PianoController>
         }
 
         else
-            ShowNotify("Please checking your internet connection and try again");
+            UIManager.Instance.ShowNotify("Please checking your internet connection and try again", NotifyType.AutoHide);
     }
     /// <summary>
     /// Doubling adds the stored win amounts once more, then zeroes them, so a second call adds
