@@ -1092,7 +1092,7 @@ public class PianoController : Singleton<PianoController>
         }
         else
         {
-            Time.timeScale = 1;
+            Time.timeScale = tempTimeScale;
             gameState = GameState.Playing;
             audioSource.UnPause();
         }
