@@ -1104,6 +1104,8 @@ public class UIManager : Singleton<UIManager>
     {
         Singleton<FirebaseController>.Instance.AnalyticsPlayerEvent("Play " + songname);
         Singleton<UnityAnalyticsController>.Instance.AnalyticsPlayerEvent("Play" + songname);
+        // The profile saved below is the current one: every save replaces DataManager's copy.
+        data = Singleton<DataManager>.Instance._UserData;
         // These names are played without checking for downloaded files. LoadClip loads the same
         // names from Resources. Keep the two lists in step.
         if (songname.Equals("JustBe") || songname.Equals("Accomplishments") || songname.Equals("Trap_To_The_Future"))
