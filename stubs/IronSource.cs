@@ -92,6 +92,7 @@ public class IronSource
     public void init(string appKey)
     {
         Debug.Log("IronSource: init " + appKey);
+        interstitialReady = false;
         Raise(() => IronSourceEvents.onRewardedVideoAvailabilityChangedEvent?.Invoke(!AdsUnavailable));
     }
 
