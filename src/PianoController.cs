@@ -1094,7 +1094,7 @@ public class PianoController : Singleton<PianoController>
         }
         else
         {
-            Time.timeScale = 1;
+            Time.timeScale = tempTimeScale;
             gameState = GameState.Playing;
             audioSource.UnPause();
         }
@@ -1120,10 +1120,10 @@ public class PianoController : Singleton<PianoController>
     void EndlessMode()
     {
         // A time scale of exactly 1 means the normal pass just ended, so the normal-mode score and
-        // perfect count are stored before the sped-up loops.
+        // the perfects on the song's notes are stored before the sped-up loops.
         if (Time.timeScale.Equals(1))
         {
-            GameSetting.PerfectInNornamMode = perfect;
+            GameSetting.PerfectInNornamMode = currentPerfect;
             GameSetting.ScoreInNormalMode = score;
         }
         SceneEnable();
@@ -1418,6 +1418,7 @@ public class PianoController : Singleton<PianoController>
                 {
                     tempIndexP = index;
                     perfectComboCount = 0;
+                    score += 3;
                 }
                 else
                 {
@@ -1724,6 +1725,7 @@ public class PianoController : Singleton<PianoController>
         }
         SaveScore(score, ratio);
         // Stars: 80% or more gives 3, 31 to 79% gives 2, 2 to 30% gives 1, and 0 or 1% gives none.
+        star = 0;
         if (ratio >= 80)
         {
             StartCoroutine(SetStar(3));
@@ -1901,8 +1903,7 @@ public class PianoController : Singleton<PianoController>
             data.diamond += 5;
         }
 
-        // A gift adds 10 gems to this win's amount. data.diamond then gains the combined value, on
-        // top of the amount already added.
+        // A gift adds 10 gems to this win's amount and to data.diamond.
         if (GameSetting.Gift)
         {
             int random = 1;
@@ -1917,7 +1918,7 @@ public class PianoController : Singleton<PianoController>
                 diamond += 10;
                 rewardDiamond += 10;
                 txtReward.text = " + " + diamond;
-                data.diamond += diamond;
+                data.diamond += 10;
             }
             GameSetting.Gift = false;
         }
@@ -1941,7 +1942,7 @@ public class PianoController : Singleton<PianoController>
         }
 
         else
-            ShowNotify("Please checking your internet connection and try again");
+            UIManager.Instance.ShowNotify("Please checking your internet connection and try again", NotifyType.AutoHide);
     }
     /// <summary>
     /// Doubling adds the stored win amounts once more, then zeroes them, so a second call adds
