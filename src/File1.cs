@@ -330,8 +330,6 @@ public class DataManager : Singleton<DataManager>
 
                     if (DailyRewardData.DailyReward[Singleton<RewardController>.Instance.index].Recieved.Equals(true))
                     {
-                        // Today's reward is taken: the panel only shows it.
-                        Singleton<RewardController>.Instance.ClaimActive(false);
                         if (GameSetting.OpenRewardSetting.Equals(true))
                         {
                             Singleton<RewardController>.Instance.ShowDailyReward(DailyRewardData);
