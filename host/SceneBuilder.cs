@@ -129,6 +129,11 @@ public static class SceneBuilder
         reward.animDay6 = Effect("GiftEffect", 4f);
         Fill(reward, reward.PanelReward.transform);
         reward.PanelReward.transform.localScale = Vector3.zero;
+        foreach (var claim in new[] { reward.BtnClaim, reward.BtnX2Claim })
+        {
+            claim.enabled = false;
+            claim.image.color = new Color32(174, 174, 174, 255);
+        }
     }
 
     static void BuildMenu(Transform menu)
