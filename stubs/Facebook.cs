@@ -16,7 +16,6 @@ namespace Facebook.Unity
     }
 
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
-    public delegate void InitDelegate();
 
     public interface IResult
     {
@@ -69,8 +68,7 @@ namespace Facebook.Unity
         /// <summary>Stand-in setting: that account's friends ("ID:Name" each).</summary>
         public static List<string> Friends = new List<string>();
 
-        public static bool IsInitialized { get; private set; }
-        public static bool IsLoggedIn => AccessToken.CurrentAccessToken is not null;
+        static bool IsLoggedIn => AccessToken.CurrentAccessToken is not null;
 
         static Dictionary<string, object> Person(string entry)
         {
@@ -78,10 +76,8 @@ namespace Facebook.Unity
             return new Dictionary<string, object> { { "id", parts[0] }, { "name", parts.Length > 1 ? parts[1] : parts[0] } };
         }
 
-        public static void Init(InitDelegate onInitComplete = null)
+        public static void Init()
         {
-            IsInitialized = true;
-            if (onInitComplete is not null) Engine.Later(() => onInitComplete());
         }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)

@@ -3,21 +3,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult
-    {
-        Ok
-    }
-
     public static class Analytics
     {
         public static readonly List<string> Events = new List<string>();
 
-        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData = null)
+        public static void CustomEvent(string customEventName, IDictionary<string, object> eventData = null)
         {
             var line = customEventName + (eventData is null ? string.Empty : " " + string.Join(", ", eventData));
             Events.Add(line);
             Debug.Log("Analytics: " + line);
-            return AnalyticsResult.Ok;
         }
     }
 }

@@ -31,7 +31,6 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public float time;
-        public bool loop;
         bool playing;
 
         public bool isPlaying => playing;
@@ -59,7 +58,6 @@ namespace UnityEngine
 
     public class TrailRenderer : Renderer
     {
-        public Gradient colorGradient;
     }
 
     public class Rigidbody2D : Component
@@ -77,9 +75,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        /// <summary>The last trigger set, for a reader of the screen.</summary>
-        public string lastTrigger;
-        public void SetTrigger(string name) => lastTrigger = name;
+        public void SetTrigger(string name) { }
     }
 
     public class Camera : Behaviour
@@ -99,11 +95,8 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-            => new Sprite { texture = texture ?? throw new ArgumentNullException(nameof(texture)), rect = rect, name = texture.name };
+            => new Sprite { name = (texture ?? throw new ArgumentNullException(nameof(texture))).name };
     }
 
     public enum TextureFormat

@@ -87,7 +87,7 @@ namespace UnityEngine
         public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var found = new List<T>();
             void Walk(GameObject g)
@@ -138,7 +138,6 @@ namespace UnityEngine
                 if (gameObject is not null) Engine.Refresh(gameObject);
             }
         }
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -148,7 +147,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopAllCoroutines() => Engine.StopCoroutines(this);
         public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
-        public void CancelInvoke() => Engine.CancelInvoke(this);
         public static void print(object message) => Debug.Log(message);
     }
 
@@ -160,7 +158,6 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
         public Quaternion rotation = Quaternion.identity;
 
-        public Vector3 localPosition { get => local; set => local = value; }
         public Vector3 position
         {
             get => parentTransform is null ? local : parentTransform.position + local;
