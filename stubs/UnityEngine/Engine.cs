@@ -370,7 +370,7 @@ namespace UnityEngine
             }
             var type = value.GetType();
             if (value is Delegate || type.IsValueType || !type.IsSerializable || type.Assembly == typeof(object).Assembly) return value;
-            var clone = Activator.CreateInstance(type, true);
+            var clone = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             for (var t = type; t is not null && t != typeof(object); t = t.BaseType)
             {
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
