@@ -370,12 +370,7 @@ public static class SceneBuilder
 
     static GameObject Prefab(string name) => Engine.MakePrefab(new GameObject(name));
 
-    static Button Button(string name, Transform parent)
-    {
-        var go = Go(name, parent);
-        go.AddComponent<Image>();
-        return go.AddComponent<Button>();
-    }
+    static Button Button(string name, Transform parent) => Button(Go(name, parent));
 
     static Sprite Sprite(string name) => UnityEngine.Sprite.Create(new Texture2D(4, 4) { name = name }, new Rect(0, 0, 4, 4), new Vector2());
 
