@@ -281,7 +281,7 @@ public class DataManager : Singleton<DataManager>
     }
 
     /// <summary>
-    /// The daily streak is tracked by weekday only, using the time saved under
+    /// The daily streak is tracked by date, using the time saved under
     /// GameConstant.dailyTimer. The RewardController index always points at the reward day to show.
     /// </summary>
     public void GetDailyRewardData()
@@ -315,8 +315,8 @@ public class DataManager : Singleton<DataManager>
             {
                 // An unparsable saved time falls back to now, so it counts as claimed today.
                 DateTime lastDaily = DateTime.TryParse(PlayerPrefs.GetString(GameConstant.dailyTimer), out lastDaily) ? lastDaily : DateTime.Now;
-                // Same weekday counts as today. Times exactly a week apart also match.
-                if (DateTime.Now.DayOfWeek.Equals(lastDaily.DayOfWeek)) // ngay hom nay
+                // The same date counts as today.
+                if (DateTime.Now.Date.Equals(lastDaily.Date)) // ngay hom nay
                 {
                     Singleton<RewardController>.Instance.ShowDailyReward(DailyRewardData);
                     // Leaves index at the last received day, or unchanged if none is received.
@@ -349,11 +349,11 @@ public class DataManager : Singleton<DataManager>
                 }
                 else // hom khac
                 {
-                    // Weekdays are compared as numbers with Sunday as 0. For example, Monday (1)
-                    // to Tuesday (2) gives a distance of 1.
-                    if (DateTime.Now.DayOfWeek > lastDaily.DayOfWeek)
+                    // Dates are compared by their distance in days. For example, Saturday to
+                    // Sunday gives a distance of 1.
+                    if (DateTime.Now.Date > lastDaily.Date)
                     {
-                        int distanceday = (int)DateTime.Now.DayOfWeek - (int)lastDaily.DayOfWeek;
+                        int distanceday = (DateTime.Now.Date - lastDaily.Date).Days;
                         if (distanceday.Equals(1)) // chi cach ngay hom qua
                         {
                             // The next day is the one after the last received day. If days 0..2
@@ -370,7 +370,7 @@ public class DataManager : Singleton<DataManager>
                             Singleton<RewardController>.Instance.ClaimActive(true);
                             return;
                         }
-                        else if (((int)DateTime.Now.DayOfWeek - (int)lastDaily.DayOfWeek) > 1) // chi cach ngay 
+                        else if (distanceday > 1) // chi cach ngay 
                         {
                             foreach (var item in DailyRewardData.DailyReward)
                             {
@@ -616,13 +616,14 @@ public class DataManager : Singleton<DataManager>
         }
         else
         {
-            // A due time already in the past is pushed forward a full wait from now, and oldTime
-            // is then reloaded from the stored value.
+            // A saved due time already in the past is pushed forward a full wait from now; one
+            // still ahead is kept and counted down.
+            DateTime.TryParse(PlayerPrefs.GetString(GameConstant.heartTimer), out oldTime);
             if (oldTime < DateTime.Now)
             {
                 SaveHeartCounter(DateTime.Now.AddSeconds(GameSetting.TimeWaitHeart).ToString());
             }
-            DateTime.TryParse(PlayerPrefs.GetString(GameConstant.heartTimer), out oldTime);
+            else SaveTime();
         }
     }
 

@@ -140,11 +140,10 @@ public class ShopTests : GameTest
     [Theory]
     [InlineData(2, 1, "Day3")]
     [InlineData(2, 2, "Day1")]
+    [InlineData(2, 7, "Day1")] // a week ago is a gap, not today
     [InlineData(1, 0, null)]
     public void DailyStreakGoesOnRestartsAfterAGapWaitsOnTheSameDay(int received, int daysAgo, string active)
     {
-        // weekdays compare within a week: no day before Sunday is "yesterday"
-        if ((int)DateTime.Today.DayOfWeek < daysAgo) return;
         Streak(received, daysAgo);
         Menu();
         Assert.Equal(active is null ? Vector3.zero : Vector3.one, Panel.localScale);
@@ -165,7 +164,6 @@ public class ShopTests : GameTest
     [Fact]
     public void DaySixGivesTheGoldBarAndEndsTheStreak()
     {
-        if (DateTime.Today.DayOfWeek == DayOfWeek.Sunday) return;
         Streak(5, 1);
         Menu();
         Assert.Equal("SURPRISE \n GIFT", Text("Day6/txtQuantity"));
@@ -242,6 +240,8 @@ public class ShopTests : GameTest
         Until(() => Piano.panelGameover.activeSelf);
         Do("click btnMenu");
         Wait(0.1f);
+        Do("click Show Banner");
+        Wait(0.05f);
         Assert.Equal(3, interstitials);
         Assert.Equal(shown, IronSource.Shown.Count);
     }
