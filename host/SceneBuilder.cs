@@ -239,6 +239,7 @@ public static class SceneBuilder
         ui.Notify = Notify("Notify", null);
         ui.Notify.AddComponent<Button>().onClick.AddListener(ui.HideNotify);
         Fill(ui, menu);
+        Go("Text", ui.NotEnoughHeart.transform).AddComponent<Text>().text = "Not enough hearts";
     }
 
     static void BuildGame(Transform game)

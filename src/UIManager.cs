@@ -208,8 +208,7 @@ public class UIManager : Singleton<UIManager>
 
     /// <summary>
     /// This mirrors SceneEnable. Clearing the listeners stops them from being added twice on the
-    /// next enable. The nBtn listeners are not cleared here, so they build up each time SetupButton
-    /// runs.
+    /// next enable.
     /// </summary>
     public void SceneDisable()
     {
@@ -226,6 +225,7 @@ public class UIManager : Singleton<UIManager>
         BtnBackground.onClick.RemoveAllListeners();
         BtnRanking.onClick.RemoveAllListeners();
         BtnSetting.onClick.RemoveAllListeners();
+        foreach (var tab in new[] { nBtnRanking, nBtnShopping, nBtnSetting, nBtnBlockbar, nBtnBackground, nBtnExitShop, nBtnExitAll }) tab.onClick.RemoveAllListeners();
         ToggleMusic.onValueChanged.RemoveAllListeners();
         ToggleSound.onValueChanged.RemoveAllListeners();
         GetComponent<AudioSource>().enabled = false;
@@ -1106,6 +1106,13 @@ public class UIManager : Singleton<UIManager>
         Singleton<UnityAnalyticsController>.Instance.AnalyticsPlayerEvent("Play" + songname);
         // Every save replaces the profile object, so the one saved below is taken afresh.
         data = Singleton<DataManager>.Instance._UserData;
+        // With no heart left nothing starts: the notice shows for a moment.
+        if (data.heart <= 0)
+        {
+            NotEnoughHeart.SetActive(true);
+            Invoke("HideHeartNotify", 1.5f);
+            return;
+        }
         // These names are played without checking for downloaded files. LoadClip loads the same
         // names from Resources. Keep the two lists in step.
         if (songname.Equals("JustBe") || songname.Equals("Accomplishments") || songname.Equals("Trap_To_The_Future"))

@@ -357,6 +357,28 @@ public class MenuTests : GameTest, IDisposable
     }
 
     [Fact]
+    public void BackOnTheMenuOnceTheNetworkReturnsTheSavedSongsShowAndEachTabRunsOnce()
+    {
+        Returning();
+        Start(s => s.Online = false);
+        Wait(8.1f);
+        var row = Commands.Find<UnityEngine.UI.Text>(Row("JustBe", "Songname"));
+        Do("net on");
+        Do("click JustBe/SongPlay");
+        Until(() => Screen == SceneUI.Game && Piano.panelRewind.activeSelf);
+        Do("click btnCloseRewind");
+        Until(() => Piano.panelGameover.activeSelf);
+        Do("click btnMenu");
+        Wait(0.1f);
+        Assert.NotSame(row, Commands.Find<UnityEngine.UI.Text>(Row("JustBe", "Songname"))); // the list is shown afresh
+        Assert.Equal("Just Be", Text(Row("JustBe", "Songname")));
+        var events = Firebase.Analytics.FirebaseAnalytics.Events;
+        int before = events.Count;
+        Do("click nBtnShopping");
+        Assert.Single(events.Skip(before), e => e == "Change TabBar");
+    }
+
+    [Fact]
     public void EscapeOpensTheExitPromptOnlyOnTheMenu()
     {
         Start();
@@ -403,6 +425,30 @@ public class MenuTests : GameTest, IDisposable
         Manager.nextTime = DateTime.Now.AddSeconds(-1);
         Wait(0.1f);
         Assert.Equal(15, Saved.heart);
+    }
+
+    [Fact]
+    public void ASavedRefillTimeStillAheadIsKeptAcrossAStart()
+    {
+        Returning(u => u.heart = 13);
+        File.WriteAllText(Path.Combine(Data, "PlayerPrefs.json"), JsonConvert.SerializeObject(new { htimer = DateTime.Now.AddSeconds(30).ToString() }));
+        Start();
+        Wait(8.1f);
+        Assert.Matches(@"^00:[12]\d$", Text("Menu/HeartTimer"));
+    }
+
+    [Fact]
+    public void WithNoHeartLeftAPlayOnlyShowsTheNotice()
+    {
+        Returning(u => u.heart = 0);
+        Start();
+        Wait(8.1f);
+        Do("click JustBe/SongPlay");
+        Assert.Equal("Not enough hearts", Text("NotEnoughHeart/Text"));
+        Wait(3);
+        Assert.Null(Text("NotEnoughHeart/Text"));
+        Assert.Equal(SceneUI.Menu, Screen);
+        Assert.Equal(0, Saved.heart);
     }
 
     [Fact]
