@@ -22,12 +22,15 @@ public static class Commands
                 for (int frames = (int)Math.Round(Number(1) / Engine.FrameTime); frames > 0 && !Engine.QuitRequested; frames--) Engine.Step();
                 return string.Empty;
             case "click":
-                return Click(string.Join(" ", words.Skip(1)));
+                return Guarded(() => Click(string.Join(" ", words.Skip(1))));
             case "slide":
                 var slider = Find<Slider>(words[1]);
                 if (slider is null) return "no slider " + words[1] + "\n";
-                slider.value = Number(2);
-                return string.Empty;
+                return Guarded(() =>
+                {
+                    slider.value = Number(2);
+                    return string.Empty;
+                });
             case "key":
                 Input.PressKey(Enum.Parse<KeyCode>(words[1], true));
                 return string.Empty;
@@ -48,6 +51,20 @@ public static class Commands
                 return string.Empty;
             default:
                 return "unknown command: " + line + "\n";
+        }
+    }
+
+    /// <summary>Runs a listener as the event system does: an exception is logged and the game goes on.</summary>
+    static string Guarded(Func<string> input)
+    {
+        try
+        {
+            return input();
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+            return string.Empty;
         }
     }
 

@@ -73,7 +73,7 @@ public static class SceneBuilder
 
     static void BuildServices(Settings settings, Transform menu)
     {
-        Go("DataManager").AddComponent<DataManager>();
+        Go("DataManager").AddComponent<DataManager>().songListSrvs = new SongListSrvs { SongList = new List<SongJsonSrv>() };
         var preload = Go("PreLoadSongData").AddComponent<PreLoadSongData>();
         preload.clips = new[] { "JustBe", "Accomplishments", "Trap_To_The_Future" }.Select(s => Resources.Load<AudioClip>("Music/" + s)).ToArray();
         preload.jsons = new[] { "JustBe", "Accomplishments", "Trap_To_The_Future" }.Select(s => Resources.Load<TextAsset>("MusicData/" + s)).ToArray();

@@ -71,6 +71,7 @@ public class IronSource
     public static readonly List<string> Shown = new List<string>();
 
     bool interstitialReady;
+    bool bannerLoaded;
 
     static IronSourceError NoFill => new IronSourceError(509, "No ads to show");
 
@@ -92,18 +93,23 @@ public class IronSource
     public void init(string appKey)
     {
         Debug.Log("IronSource: init " + appKey);
-        interstitialReady = false;
+        interstitialReady = bannerLoaded = false;
         Raise(() => IronSourceEvents.onRewardedVideoAvailabilityChangedEvent?.Invoke(!AdsUnavailable));
     }
 
     public void LoadBanner()
     {
         if (AdsUnavailable) Raise(() => IronSourceEvents.onBannerAdLoadFailedEvent?.Invoke(NoFill));
-        else Raise(() => IronSourceEvents.onBannerAdLoadedEvent?.Invoke());
+        else Raise(() =>
+        {
+            bannerLoaded = true;
+            IronSourceEvents.onBannerAdLoadedEvent?.Invoke();
+        });
     }
 
     public void DisplayBanner()
     {
+        if (!bannerLoaded) return;
         Shown.Add("banner");
         Debug.Log("IronSource: banner shown");
     }
