@@ -1,6 +1,7 @@
 // Stand-in for the Facebook SDK (Facebook.Unity): sign-in and the Graph API calls the game makes.
 // Nothing leaves the machine: login signs in the user the SignedInUser setting names (none set: the
 // login is cancelled), "me/friends" answers the Friends setting, picture queries a blank texture.
+// The sign-in is kept in the data folder, and Init restores it when the same account is set.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -76,8 +77,13 @@ namespace Facebook.Unity
             return new Dictionary<string, object> { { "id", parts[0] }, { "name", parts.Length > 1 ? parts[1] : parts[0] } };
         }
 
+        static string Session => System.IO.Path.Combine(Application.persistentDataPath, "FacebookSession.txt");
+
+        static void SignIn() => AccessToken.CurrentAccessToken = new AccessToken { UserId = (string)Person(SignedInUser)["id"] };
+
         public static void Init()
         {
+            if (!string.IsNullOrEmpty(SignedInUser) && System.IO.File.Exists(Session) && System.IO.File.ReadAllText(Session) == SignedInUser) SignIn();
         }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
@@ -87,7 +93,8 @@ namespace Facebook.Unity
                 var result = new Result { Cancelled = string.IsNullOrEmpty(SignedInUser) };
                 if (!result.Cancelled)
                 {
-                    AccessToken.CurrentAccessToken = new AccessToken { UserId = (string)Person(SignedInUser)["id"] };
+                    SignIn();
+                    System.IO.File.WriteAllText(Session, SignedInUser);
                     result.AccessToken = AccessToken.CurrentAccessToken;
                 }
                 callback(result);

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -113,6 +114,9 @@ public class ServerTests : GameTest
         Start();
         Wait(9);
         Do("click Neon_Nights/SongBtn");
+        Thread.Sleep(1000);
+        // the download's events wait for the loop, as on Unity's main thread
+        Assert.True(Singleton<AWSController>.Instance.downloadingMp3 && Singleton<AWSController>.Instance.downloadingJson);
         Until(() => !Singleton<AWSController>.Instance.downloadingMp3 && !Singleton<AWSController>.Instance.downloadingJson, 20);
         Wait(0.1f);
 
@@ -215,11 +219,12 @@ public class ServerTests : GameTest
     public void FacebookLoginSavesTheUserPostsTheTotalAndRanksFriends()
     {
         Returning(u => { u.songList[0].highScore = 150; u.songList[1].highScore = 50; });
-        Start(s =>
+        void Session() => Start(s =>
         {
             s.FacebookUser = Sara + ":Sara Lopez";
             s.FacebookFriends = new List<string> { Linh + ":Linh Tran", David + ":David Miller" };
         });
+        Session();
         Wait(9);
         Do("click nBtnRanking");
         Do("click FacebookLogin");
@@ -232,6 +237,12 @@ public class ServerTests : GameTest
         var friends = Regex.Matches(Show(), @"FriendPlayerCell\(Clone\)#\d/(no|name|score): (.*)").Select(m => m.Groups[2].Value.Trim());
         Assert.Equal(new[] { "1st", "Linh Tran", "385", "2nd", "Sara Lopez", "200", "3rd", "David Miller", "156" }, friends);
         Assert.DoesNotContain("FacebookLogin", Show());
+
+        // the next session keeps the sign-in
+        Session();
+        Wait(9);
+        Do("click nBtnRanking");
+        Until(() => Show().Contains("FriendPlayerCell"));
     }
 
     [Fact]

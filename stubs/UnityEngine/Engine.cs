@@ -2,11 +2,14 @@
 // LoadScene/StartScene bracket the scene's construction (Awake and OnEnable run once the scene is
 // built), Step runs one frame: Start, Update, Rigidbody2D motion, coroutines and Invoke, OnGUI,
 // then the frame's Destroy calls. An exception in a callback is logged and the loop goes on.
+// Callbacks posted to the main thread's SynchronizationContext run at the start of a frame, in order.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -20,6 +23,15 @@ namespace UnityEngine
         static readonly HashSet<Object> toDestroy = new HashSet<Object>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static bool loading;
+        static readonly MainThreadContext mainThread = new MainThreadContext();
+
+        /// <summary>The main thread's context: WebClient's async events are posted here.</summary>
+        class MainThreadContext : SynchronizationContext
+        {
+            internal readonly ConcurrentQueue<(SendOrPostCallback, object)> posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
+            public override void Post(SendOrPostCallback d, object state) => posted.Enqueue((d, state));
+            public override SynchronizationContext CreateCopy() => this;
+        }
 
         public static int FrameCount { get; private set; }
         public static bool QuitRequested { get; internal set; }
@@ -28,7 +40,8 @@ namespace UnityEngine
         public static void LoadScene()
         {
             foreach (var go in objects.Where(g => g.transform.parent is null).ToList()) DestroyNow(go);
-            objects.Clear(); coroutines.Clear(); invokes.Clear(); later.Clear(); toDestroy.Clear();
+            objects.Clear(); coroutines.Clear(); invokes.Clear(); later.Clear(); toDestroy.Clear(); mainThread.posted.Clear();
+            SynchronizationContext.SetSynchronizationContext(mainThread);
             Time.Reset();
             Input.Release();
             Input.EndFrame();
@@ -124,6 +137,10 @@ namespace UnityEngine
             foreach (var (_, action) in due)
             {
                 try { action(); } catch (Exception e) { Debug.LogException(e); }
+            }
+            while (mainThread.posted.TryDequeue(out var post))
+            {
+                try { post.Item1(post.Item2); } catch (Exception e) { Debug.LogException(e); }
             }
             var behaviours = Live();
             foreach (var b in behaviours.Where(b => !b.started))
