@@ -86,6 +86,17 @@ public abstract class GameTest : IDisposable
         }
     }
 
+    /// <summary>Starts Just Be from the menu, lets every note fall, declines the revive and goes back to the menu.</summary>
+    protected static void LoseJustBeAndReturnToTheMenu()
+    {
+        Do("click JustBe/SongPlay");
+        Until(() => Screen == SceneUI.Game && Piano.panelRewind.activeSelf);
+        Do("click btnCloseRewind");
+        Until(() => Piano.panelGameover.activeSelf);
+        Do("click btnMenu");
+        Wait(0.1f);
+    }
+
     /// <summary>The text shown at a path, or null.</summary>
     protected static string Text(string path) => Commands.Find<UnityEngine.UI.Text>(path)?.text;
 

@@ -364,12 +364,7 @@ public class MenuTests : GameTest, IDisposable
         Wait(8.1f);
         var row = Commands.Find<UnityEngine.UI.Text>(Row("JustBe", "Songname"));
         Do("net on");
-        Do("click JustBe/SongPlay");
-        Until(() => Screen == SceneUI.Game && Piano.panelRewind.activeSelf);
-        Do("click btnCloseRewind");
-        Until(() => Piano.panelGameover.activeSelf);
-        Do("click btnMenu");
-        Wait(0.1f);
+        LoseJustBeAndReturnToTheMenu();
         Assert.NotSame(row, Commands.Find<UnityEngine.UI.Text>(Row("JustBe", "Songname"))); // the list is shown afresh
         Assert.Equal("Just Be", Text(Row("JustBe", "Songname")));
         var events = Firebase.Analytics.FirebaseAnalytics.Events;

@@ -234,12 +234,7 @@ public class ShopTests : GameTest
         Assert.False(Shop.BlockBar[2].bought);
 
         Do("click nBtnExitShop");
-        Do("click JustBe/SongPlay");
-        Until(() => Screen == SceneUI.Game && Piano.panelRewind.activeSelf);
-        Do("click btnCloseRewind");
-        Until(() => Piano.panelGameover.activeSelf);
-        Do("click btnMenu");
-        Wait(0.1f);
+        LoseJustBeAndReturnToTheMenu();
         Do("click Show Banner");
         Wait(0.05f);
         Assert.Equal(3, interstitials);
