@@ -140,13 +140,13 @@ public class AWSController : Singleton<AWSController> {
     }
 
     public MetaCollection GetMetaCollection () {
-        WebClient web = new WebClient ();
+        using WebClient web = new WebClient ();
         MetaCollection collections = JsonConvert.DeserializeObject<MetaCollection> (web.DownloadString (MetaCollectionURL));
         return collections;
     }
 
     public SongListSrvs GetSongListSrv () {
-        WebClient web = new WebClient ();
+        using WebClient web = new WebClient ();
         SongListSrvs collections = JsonConvert.DeserializeObject<SongListSrvs> (web.DownloadString (SongListSrvURL));
         return collections;
     }
@@ -154,8 +154,9 @@ public class AWSController : Singleton<AWSController> {
     public void GetStringAsync (string url, System.Action action) {
         WebClient web = new WebClient ();
         web.DownloadStringAsync (new System.Uri (url));
-        web.DownloadFileCompleted += delegate (object sender, AsyncCompletedEventArgs e) {
+        web.DownloadStringCompleted += delegate (object sender, DownloadStringCompletedEventArgs e) {
             action += SetString;
+            action ();
         };
     }
 
@@ -171,6 +172,7 @@ public class AWSController : Singleton<AWSController> {
 
     public void Completed (object sender, AsyncCompletedEventArgs args) {
         downloadingMp3 = false;
+        if ((args.Error != null || args.Cancelled) && callFailed) DownloadFailedHandle ();
     }
 
     // download json
@@ -180,6 +182,7 @@ public class AWSController : Singleton<AWSController> {
 
     public void Completed1 (object sender, AsyncCompletedEventArgs args) {
         downloadingJson = false;
+        if ((args.Error != null || args.Cancelled) && callFailed) DownloadFailedHandle ();
     }
 
     void Update () {
@@ -191,7 +194,7 @@ public class AWSController : Singleton<AWSController> {
             timer = 0;
             DownloadDoneHandle ();
         } else if (downloadingMp3 || downloadingJson) {
-            if (!CheckInternet ()) {
+            if (!CheckInternet () || timer >= timeOut) {
                 if (callFailed) {
                     PreGameDownloading.Instance.ShowError ("Please Check Your Network Connection");
                     DownloadFailedHandle ();
@@ -233,6 +236,9 @@ public class AWSController : Singleton<AWSController> {
 
     private void DownloadFailedHandle () {
         callFailed = false;
+        callDone = false;
+        webClient.CancelAsync ();
+        webClient1.CancelAsync ();
         if (tmpTransform != null) {
             tmpTransform.GetComponent<Image> ().color = new Color32 (255, 255, 255, 255);
             tmpTransform.GetChild (1).gameObject.SetActive (false);

@@ -135,17 +135,18 @@ public class ServerTests : GameTest
     [Theory]
     [InlineData("offline")]
     [InlineData("network lost")]
+    [InlineData("too slow")]
+    [InlineData("missing on the server")]
     public void FailedDownloadTellsThePlayerAndSpendsNoHeart(string failure)
     {
         Returning(u => { AllSongs(u); u.songList[3].bought = true; });
         string slowFile = Path.Combine(Catalogue, "Songs/Neon_Nights.mp3");
-        if (failure == "network lost")
-        {
-            // A FIFO keeps the server's read, and so the download, waiting until it is written.
-            File.Delete(slowFile);
-            Assert.Equal(0, mkfifo(slowFile, Convert.ToInt32("644", 8)));
-        }
+        bool stalled = failure is "network lost" or "too slow";
+        if (failure != "offline") File.Delete(slowFile);
+        // A FIFO keeps the server's read, and so the download, waiting until it is written.
+        if (stalled) Assert.Equal(0, mkfifo(slowFile, Convert.ToInt32("644", 8)));
         Start();
+        if (failure == "too slow") Singleton<AWSController>.Instance.timeOut = 2;
         Wait(9);
         if (failure == "offline") Do("net off");
         Do("click Neon_Nights/SongPlay");
@@ -165,15 +166,17 @@ public class ServerTests : GameTest
             Until(() => Screen != SceneUI.Downloading, 20);
             Assert.Equal("Error, Try Again Later", Text("AWSNotify/Text"));
         }
+        if (stalled)
+        {
+            Release(slowFile);
+            Until(() => !Singleton<AWSController>.Instance.downloadingMp3, 20);
+            Wait(0.1f);
+        }
 
         Assert.Equal(SceneUI.Menu, Screen);
         Assert.Equal("5/15", Text("Menu/Heart"));
         Assert.False(User.songList[3].downloaded);
-        if (failure == "network lost")
-        {
-            Release(slowFile);
-            Until(() => !Singleton<AWSController>.Instance.downloadingMp3, 20);
-        }
+        Assert.False(Saved<UserData>("UserData.json").songList[3].downloaded);
     }
 
     // ---------- job 16: world leaderboard ----------
