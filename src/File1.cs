@@ -174,7 +174,7 @@ public class DataManager : Singleton<DataManager>
         yield return new WaitForSeconds(5.5f);
         GetTips();
         string metapath = string.Empty;
-        string songlstpath = string.Empty;
+        string songlstpath = Application.persistentDataPath + "/SongListSrv.json";
         // Only the server copies are compared against the saved files. With no connection
         // IsOutDate stays false and the saved song list, if there is one, is shown.
         if (CheckInternet() == true) // Neu co ket noi, tien hanh lay thong tin tu Meta-file 

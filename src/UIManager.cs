@@ -820,10 +820,10 @@ public class UIManager : Singleton<UIManager>
             {
                 songlstSong.Add(songsFromLocalUser[i].song);
             }
-            // These are saved names the server no longer lists. The loop below only keeps server
-            // songs that match them, and none ever do, so those songs simply drop out of the saved
-            // list.
-            List<string> songsNeedToRemove = songlstSong.Except(jsonSong).ToList();
+            // Saved names the server no longer lists drop out, since only server songs are kept.
+            // These are server names with no saved entry. They are added below as unbought, with
+            // zero score.
+            List<string> songsNeedToAdd = jsonSong.Except(songlstSong).ToList();
             for (int i = 0; i < json.Count; i++)
             {
                 for (int j = 0; j < songsFromLocalUser.Count; j++)
@@ -848,9 +848,9 @@ public class UIManager : Singleton<UIManager>
             }
             for (int i = 0; i < json.Count; i++)
             {
-                for (int j = 0; j < songsNeedToRemove.Count; j++)
+                for (int j = 0; j < songsNeedToAdd.Count; j++)
                 {
-                    if (json[i].song.Equals(songsNeedToRemove[j]))
+                    if (json[i].song.Equals(songsNeedToAdd[j]))
                     {
                         SongJson songToEncode = new SongJson();
                         songToEncode.index = json[i].index;
@@ -875,7 +875,7 @@ public class UIManager : Singleton<UIManager>
             Singleton<DataManager>.Instance.SaveData(data, Singleton<DataManager>.Instance.UserDataFile);
         }
         else
-        if (songsFromLocalUser.Count < json.Count)
+        if (songsFromLocalUser.Count < json.Count || json.Exists(s => !songsFromLocalUser.Exists(l => l.song.Equals(s.song))))
         {
             print(" Update songs from server to local ");
             songToAdd.Clear();
@@ -956,6 +956,7 @@ public class UIManager : Singleton<UIManager>
                         songToEncode.ads = json[i].ads;
                         songToEncode.price = json[i].price;
                         songToEncode.bought = songsFromLocalUser[j].bought;
+                        songToEncode.highScore = songsFromLocalUser[j].highScore;
                         songToEncode.perfectPercent = songsFromLocalUser[j].perfectPercent;
                         thisCell.Data = songToEncode;
                         thisCell.SetUI();

@@ -65,6 +65,20 @@ public class ServerTests : GameTest
         if (!serverDropsSong) Assert.Equal("3", Text("Summer_Wave/SongPrice"));
     }
 
+    [Fact]
+    public void AServerSongReplacingASavedOneIsShownAndSaved()
+    {
+        Returning(AllSongs);
+        EditServerList(list => list[4] = new SongJsonSrv { index = 4, song = "Night_Drive", displayName = "Night Drive", price = 30 });
+        Start();
+        Wait(9);
+
+        var expected = new[] { "JustBe", "Accomplishments", "Trap_To_The_Future", "Neon_Nights", "Night_Drive" };
+        Assert.Equal(expected, Rows());
+        Assert.Equal(expected, Saved<UserData>("UserData.json").songList.Select(s => s.song));
+        Assert.Equal("30", Text("Night_Drive/SongPrice"));
+    }
+
     [Theory]
     [InlineData(1, 2, true)]  // DataVersion bump: the saved copies are rewritten, the new song shows
     [InlineData(2, 1, false)] // GameVersion bump: update the app; the saved copies are kept
