@@ -47,17 +47,16 @@ public class PreLoadSongData : MonoBehaviour {
 		// elements.
 		while (songIndex < 3) {
 			string path = Application.dataPath + sourceSong + clips[songIndex].name + songExtent;
-			WWW www = new WWW (path);
+			using WWW www = new WWW (path);
 			yield return www;
 			if (www.error != null) {
 				print (www.error);
 			}
 			else {
 				File.WriteAllBytes(Application.persistentDataPath + songSavePath + clips[songIndex].name + songExtent, www.bytes);
-				// The index advances only after a successful write. On an error the same file is
-				// requested again.
-				songIndex++;
 			}
+			// The index advances after an error too, so a file that cannot be read is skipped.
+			songIndex++;
 		}
 	}
 
@@ -65,15 +64,15 @@ public class PreLoadSongData : MonoBehaviour {
 		yield return new WaitForSeconds (2f);
 		while (dataIndex < 3) {
 			string path = Application.dataPath + sourceData + jsons[dataIndex].name + dataExtent;
-			WWW www = new WWW (path);
+			using WWW www = new WWW (path);
 			yield return www;
 			if (www.error != null) {
 				print (www.error);
 			}
 			else {
 				File.WriteAllBytes(Application.persistentDataPath + dataSavePath + jsons[dataIndex].name + dataExtent, www.bytes);
-				dataIndex++;
 			}
+			dataIndex++;
 		}
 	}
 

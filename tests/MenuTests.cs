@@ -477,4 +477,13 @@ public class MenuTests : GameTest, IDisposable
         Wait(8.1f);
         Assert.False(Directory.Exists(Path.Combine(Data, "Data")));
     }
+
+    [Fact]
+    public void ABundledSongThatCannotBeReadIsSkippedAndTheRestCopied()
+    {
+        Start();
+        PreLoadSongData.Instance.clips[0] = new AudioClip { name = "Missing" };
+        Wait(7);
+        Assert.Equal(new[] { "Accomplishments.mp3", "Trap_To_The_Future.mp3" }, Directory.GetFiles(Path.Combine(Data, "Data/Songs/MP3")).Select(Path.GetFileName).Order());
+    }
 }

@@ -183,7 +183,7 @@ namespace UnityEngine
             .Select(a => a.GetType(name)).First(t => t is not null);
     }
 
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         readonly Task fetch;
@@ -223,6 +223,7 @@ namespace UnityEngine
         public string text => Encoding.UTF8.GetString(bytes);
         public AudioClip GetAudioClipCompressed() => new AudioClip { name = Path.GetFileNameWithoutExtension(url) };
         public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
+        public void Dispose() => data = null;
     }
 
     public enum TextAnchor
