@@ -1485,7 +1485,7 @@ public class PianoController : Singleton<PianoController>
         {
             yield return new WaitForSeconds(0.02f);
             GameObject go = Instantiate(parNormal, new Vector3(trns.x, trns.y + offsetY, trns.z), Quaternion.identity) as GameObject;
-            parNormal.GetComponent<SpriteRenderer>().color = color[UnityEngine.Random.Range(0, color.Length)];
+            go.GetComponent<SpriteRenderer>().color = color[UnityEngine.Random.Range(0, color.Length)];
             float rndS = UnityEngine.Random.Range(0.4f, 0.8f);
             go.transform.localScale = new Vector3(rndS, rndS, rndS);
             go.transform.parent = transform;
@@ -1501,7 +1501,7 @@ public class PianoController : Singleton<PianoController>
         {
             yield return new WaitForSeconds(0.02f);
             GameObject go = Instantiate(parPerfect, new Vector3(trns.x, trns.y + offsetY, trns.z), Quaternion.identity) as GameObject;
-            parPerfect.GetComponent<SpriteRenderer>().color = color[UnityEngine.Random.Range(0, color.Length)];
+            go.GetComponent<SpriteRenderer>().color = color[UnityEngine.Random.Range(0, color.Length)];
             float rndS = UnityEngine.Random.Range(0.4f, 0.8f);
             go.transform.localScale = new Vector3(rndS, rndS, rndS);
             go.transform.parent = transform;
@@ -1633,7 +1633,7 @@ public class PianoController : Singleton<PianoController>
         if (GameSetting.Gift)
         {
             panelReward.SetActive(true);
-            int random = UnityEngine.Random.Range(0,1);
+            int random = UnityEngine.Random.Range(0,2);
             if (random.Equals(0))
             {
                 txtReward.text = " + " + 1;
@@ -2003,12 +2003,14 @@ public class PianoController : Singleton<PianoController>
 
     IEnumerator delayedShare(string screenShotPath, string text)
     {
-        // Captures the current screen into an RGB texture and writes it as PNG under
-        // persistentDataPath.
+        // Captures the current screen, once the frame is drawn, into an RGB texture and writes it
+        // as PNG under persistentDataPath.
+        yield return new WaitForEndOfFrame();
         Texture2D screenTexture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, true);
         screenTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         screenTexture.Apply();
         byte[] dataToSave = screenTexture.EncodeToPNG();
+        Destroy(screenTexture);
 
         string destination = Path.Combine(Application.persistentDataPath, ScreenshotName);
         File.WriteAllBytes(destination, dataToSave);
@@ -2158,11 +2160,13 @@ public class PianoController : Singleton<PianoController>
     IEnumerator LoadClip(string songname)
     {
         string path = "file://" + Application.persistentDataPath + "/Data/Songs/MP3/" + songname + ".mp3";
-        WWW www = new WWW(path);
+        using WWW www = new WWW(path);
         yield return www;
         if(!string.IsNullOrEmpty(www.error))
         {
             print(www.error);
+            GameController.Instance.ChangeScene("Menu");
+            UIManager.Instance.ShowNotify("Error, Try Again Later", NotifyType.AutoHide);
         }
         else
         {

@@ -236,8 +236,13 @@ public class RoundTests : GameTest
         PlayJustBe();
         GameOver();
         int shares = NativeShare.Shared.Count;
+        var log = new StringWriter();
+        var stdout = Console.Out;
+        Console.SetOut(log);
         Do("click btnShare");
         Wait(0.5f);
+        Console.SetOut(stdout);
+        Assert.DoesNotContain("ReadPixels", log.ToString()); // read once the frame is drawn
         string png = Path.Combine(Data, "screenshot.png");
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(png).Take(4));
         Assert.Equal(shares + 1, NativeShare.Shared.Count);

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's built-in components and assets. There is no renderer and no audio
 // device: components keep their state and draw or play nothing; Rigidbody2D is moved by Engine.Step;
-// ReadPixels reads a blank screen and EncodeToPNG writes a real PNG of it.
+// ReadPixels reads a blank screen (outside the end of the frame it logs Unity's error) and
+// EncodeToPNG writes a real PNG of it.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -118,7 +119,10 @@ namespace UnityEngine
             return new Texture2D(Read(16), Read(20)) { name = name };
         }
 
-        public void ReadPixels(Rect source, int destX, int destY) { }
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            if (!Engine.EndOfFrame) Debug.LogError("ReadPixels was called to read pixels from system frame buffer, while not inside drawing frame.");
+        }
         public void Apply() { }
 
         /// <summary>A real PNG of the blank (black) texture.</summary>

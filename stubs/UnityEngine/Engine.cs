@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's player loop. Not part of Unity's API: the host drives it.
 // LoadScene/StartScene bracket the scene's construction (Awake and OnEnable run once the scene is
 // built), Step runs one frame: Start, Update, Rigidbody2D motion, coroutines and Invoke, OnGUI,
-// then the frame's Destroy calls. An exception in a callback is logged and the loop goes on.
+// coroutines waiting for the end of the frame, then the frame's Destroy calls. An exception in a
+// callback is logged and the loop goes on.
 // Callbacks posted to the main thread's SynchronizationContext run at the start of a frame, in order.
 using System;
 using System.Collections;
@@ -34,6 +35,8 @@ namespace UnityEngine
         }
 
         public static int FrameCount { get; private set; }
+        /// <summary>True while the end-of-frame coroutines run, when the frame is drawn.</summary>
+        internal static bool EndOfFrame { get; private set; }
         public static bool QuitRequested { get; internal set; }
 
         /// <summary>Forgets the previous scene and holds lifecycle calls until StartScene.</summary>
@@ -161,6 +164,7 @@ namespace UnityEngine
             GUI.BeginFrame();
             foreach (var b in Live().Where(b => Method(b.GetType(), "OnGUI") is not null)) Message(b, "OnGUI");
             GUI.EndFrame();
+            RunCoroutines(true);
             foreach (var obj in toDestroy.ToList()) DestroyNow(obj);
             toDestroy.Clear();
             Input.EndFrame();
@@ -192,14 +196,16 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
-        static void RunCoroutines()
+        static void RunCoroutines(bool endOfFrame = false)
         {
+            EndOfFrame = endOfFrame;
             foreach (var co in coroutines.ToList())
             {
-                if (co.done || co.owner.destroyed || (co.waiting is not null && co.waiting())) continue;
+                if (co.done || co.owner.destroyed || co.atEndOfFrame != endOfFrame || (co.waiting is not null && co.waiting())) continue;
                 Resume(co);
             }
             coroutines.RemoveAll(c => c.done || c.owner.destroyed);
+            EndOfFrame = false;
         }
 
         static void Resume(Coroutine co)
@@ -226,6 +232,7 @@ namespace UnityEngine
                     continue;
                 }
                 co.waiting = Wait(top.Current);
+                co.atEndOfFrame = top.Current is WaitForEndOfFrame;
                 if (co.waiting == null && top.Current is IEnumerator nested)
                 {
                     co.stack.Push(nested);
@@ -246,6 +253,8 @@ namespace UnityEngine
                     return () => Time.time < until;
                 case WWW www:
                     return () => !www.isDone;
+                case WaitForEndOfFrame:
+                    return null;
                 case Coroutine other:
                     return () => !other.done;
                 case IEnumerator:
@@ -279,6 +288,11 @@ namespace UnityEngine
         static void DestroyNow(Object obj)
         {
             if (obj.destroyed) return;
+            if (obj is not GameObject && obj is not Component)
+            {
+                obj.destroyed = true;
+                return;
+            }
             if (obj is Component c && obj is not Transform)
             {
                 if (c is MonoBehaviour b)

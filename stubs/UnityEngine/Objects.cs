@@ -192,6 +192,7 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal Func<bool> waiting;
+        internal bool atEndOfFrame;
         internal bool done;
     }
 
@@ -200,6 +201,9 @@ namespace UnityEngine
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
+
+    /// <summary>Resumes the coroutine at the end of the frame, after OnGUI, as the frame is drawn.</summary>
+    public class WaitForEndOfFrame { }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
