@@ -35,9 +35,9 @@ public class LoadingController : MonoBehaviour
         if (timer>0 && timer<3.5f) {
             Image[1].enabled = true;
 
-            // Alpha rises by 0.5 per second; over the 3.5 s window that adds about 1.75, so the
-            // logo reaches full opacity well before the window ends.
-            Image[1].transform.GetComponent<Image>().color += new Color(0, 0, 0, .5f * Time.deltaTime);
+            // Alpha rises by 0.5 per second and stops at 1, so the logo reaches full opacity well
+            // before the 3.5 s window ends.
+            Image[1].transform.GetComponent<Image>().color += new Color(0, 0, 0, Mathf.Min(.5f * Time.deltaTime, 1 - Image[1].color.a));
 
         } else if (timer > 3.5f && timer < 4f) {
         }

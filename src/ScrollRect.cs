@@ -70,7 +70,7 @@ public class ScrollRect : MonoBehaviour
     void LerpScrollRect(int value)
     {
         // timeLerp only ever grows here, so each call's step t grows too. With duration 2 and a
-        // start of 1.5, the first step at 60 fps is about 0.76 units.
+        // start of 1.5, the first step at 60 fps is about 0.76 units. A step never passes the edge.
         timeLerp += Time.deltaTime;
         var t = timeLerp / duration;
         if (IsHorizontal)
@@ -78,11 +78,11 @@ public class ScrollRect : MonoBehaviour
             rect.inertia = false;
             if (value.Equals(0))
             {
-                scrollRect.anchoredPosition = scrollRect.anchoredPosition + new Vector2(t, 0);
+                scrollRect.anchoredPosition = new Vector2(Mathf.Min(scrollRect.anchoredPosition.x + t, 0), scrollRect.anchoredPosition.y);
             }
             if (value.Equals(endRect))
             {
-                scrollRect.anchoredPosition = scrollRect.anchoredPosition - new Vector2(t, 0);
+                scrollRect.anchoredPosition = new Vector2(Mathf.Max(scrollRect.anchoredPosition.x - t, endRect), scrollRect.anchoredPosition.y);
             }
         }
         else
@@ -90,11 +90,11 @@ public class ScrollRect : MonoBehaviour
             rect.inertia = false;
             if (value.Equals(0))
             {
-                scrollRect.anchoredPosition = scrollRect.anchoredPosition + new Vector2(0, t);
+                scrollRect.anchoredPosition = new Vector2(scrollRect.anchoredPosition.x, Mathf.Min(scrollRect.anchoredPosition.y + t, 0));
             }
             if (value.Equals(endRect))
             {
-                scrollRect.anchoredPosition = scrollRect.anchoredPosition - new Vector2(0, t);
+                scrollRect.anchoredPosition = new Vector2(scrollRect.anchoredPosition.x, Mathf.Max(scrollRect.anchoredPosition.y - t, endRect));
             }
 
         }

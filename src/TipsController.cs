@@ -7,7 +7,7 @@ public class TipsController : MonoBehaviour
     public Transform loading;
     List<TipJson> tipsToShow;
     public Text txtTips;
-    int prevRnd;
+    int prevRnd = -1;
     void Start()
     {
         tipsToShow = Singleton<DataManager>.Instance.LisTips;
@@ -16,9 +16,8 @@ public class TipsController : MonoBehaviour
 
     void ShowTips()
     {
-        var rnd = 0;
-        // Rerolls while the index equals prevRnd. Both start at 0, so with two or more tips, index
-        // 0 is never shown.
+        var rnd = Random.Range(0, tipsToShow.Count);
+        // Rerolls while the index equals prevRnd, which starts at -1, so any tip can come first.
         while (rnd == prevRnd && tipsToShow.Count > 1)
         {
             rnd = Random.Range(0, tipsToShow.Count);

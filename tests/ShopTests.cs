@@ -289,12 +289,19 @@ public class ShopTests : GameTest
         Wait(0.5f);
         Assert.InRange(list.anchoredPosition.y, -45, -1);
         Wait(2);
-        Assert.InRange(list.anchoredPosition.y, 0, 5);
+        Assert.Equal(0, list.anchoredPosition.y);
         Do("touch 360 600");
         list.anchoredPosition = new Vector2(0, -300);
         Wait(0.05f);
         Assert.Equal(-100, list.anchoredPosition.y);
         Do("release");
+        // many spring-backs in a session still settle on the edge
+        for (int i = 0; i < 10; i++)
+        {
+            list.anchoredPosition = new Vector2(0, -300);
+            Wait(4);
+        }
+        Assert.Equal(0, list.anchoredPosition.y);
 
         Assert.Contains("16.7 ms (60 fps)", GUI.Shown);
     }
