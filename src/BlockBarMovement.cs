@@ -33,9 +33,11 @@ public class BlockBarMovement : Singleton<BlockBarMovement> {
     }
 
     void OnDisable(){
-        // Returns the stored position to 2.8, -2.75 so the next run starts there.
+        // Returns the stored position to 2.8, -2.75 so the next run starts there, and the next
+        // press takes a fresh grab offset.
         blockBarPos = new Vector3(2.8f, -2.75f, 0);
         offset = new Vector3(0, 0, 0);
+        count = 0;
     }
 
     /// updating block position

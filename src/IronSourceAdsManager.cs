@@ -84,6 +84,13 @@ public class IronSourceAdsManager : Singleton<IronSourceAdsManager>
 
     void OnDisable()
     {
+        IronSourceEvents.onBannerAdLoadedEvent -= BannerAdLoadedEvent;
+        IronSourceEvents.onBannerAdLoadFailedEvent -= BannerAdLoadFailedEvent;
+        IronSourceEvents.onBannerAdClickedEvent -= BannerAdClickedEvent;
+        IronSourceEvents.onBannerAdScreenPresentedEvent -= BannerAdScreenPresentedEvent;
+        IronSourceEvents.onBannerAdScreenDismissedEvent -= BannerAdScreenDismissedEvent;
+        IronSourceEvents.onBannerAdLeftApplicationEvent -= BannerAdLeftApplicationEvent;
+
         IronSourceEvents.onInterstitialAdReadyEvent -= InterstitialAdReadyEvent;
         IronSourceEvents.onInterstitialAdLoadFailedEvent -= InterstitialAdLoadFailedEvent;
         IronSourceEvents.onInterstitialAdShowSucceededEvent -= InterstitialAdShowSucceededEvent;
@@ -144,6 +151,12 @@ public class IronSourceAdsManager : Singleton<IronSourceAdsManager>
         // displays it as soon as it arrives.
         GameSetting.ShowBanner = true;
         IronSource.Agent.LoadBanner();
+
+        paramData.Clear();
+        paramData["from"] = "IronSource";
+        paramData["status"] = "request_ads";
+
+        AdsService.Instance.LogEvent(eventBanner, paramData);
     }
 
     public void DisplayBanner()
@@ -161,7 +174,7 @@ public class IronSourceAdsManager : Singleton<IronSourceAdsManager>
 
         paramData.Clear();
         paramData["from"] = "IronSource";
-        paramData["status"] = "request_ads";
+        paramData["status"] = "request_ads_success";
 
         AdsService.Instance.LogEvent(eventBanner, paramData);
     }

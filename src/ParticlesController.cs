@@ -28,7 +28,7 @@ public class ParticlesController : MonoBehaviour
     IEnumerator StartParticlePerfect()
     {
         // Integer Random.Range excludes the upper bound, so each burst has 5 or 6 particles.
-        num = Random.Range(5, 7);
+        int num = Random.Range(5, 7);
         for (int i = 0; i < num; i++)
         {
             // A 0.02 second gap spreads the burst over about a tenth of a second.
@@ -45,7 +45,7 @@ public class ParticlesController : MonoBehaviour
     }
     IEnumerator StartParticles()
     {
-        num = Random.Range(5, 7);
+        int num = Random.Range(5, 7);
         for (int i = 0; i < num; i++)
         {
             yield return new WaitForSeconds(0.02f);

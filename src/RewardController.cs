@@ -251,7 +251,7 @@ public class RewardController :Singleton<RewardController>
     }
     IEnumerator AnimationActionGift(ActionType type)
     {
-        GameObject animgo = new GameObject();
+        GameObject animgo = null;
         switch (type)
         {
             case ActionType.D6reward:
@@ -264,7 +264,7 @@ public class RewardController :Singleton<RewardController>
     }
     IEnumerator AnimationAction(ActionType type)
     {
-        GameObject animgo = new GameObject();
+        GameObject animgo = null;
         switch (type)
         {
             case ActionType.D1reward:

@@ -27,13 +27,13 @@ public class StarEffectController : MonoBehaviour
         }
         else if(timer < .5f)
         {
-            // Grows 1.6 per second for half a second, then shrinks 2 per second until removed at
-            // one second.
+            // Grows 1.6 per second for half a second, then shrinks as fast back to zero when it is
+            // removed at one second.
             transform.GetComponent<RectTransform>().localScale += new Vector3(.2f, .2f, .2f)*8*Time.deltaTime;
         }
         else
         {
-            transform.GetComponent<RectTransform>().localScale -= new Vector3(.2f, .2f, .2f) * 10 * Time.deltaTime;
+            transform.GetComponent<RectTransform>().localScale -= new Vector3(.2f, .2f, .2f) * 8 * Time.deltaTime;
         }
     }
 }

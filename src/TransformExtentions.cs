@@ -30,7 +30,7 @@ public static class TransformExtentions
     }
     public static IEnumerator Move(this RectTransform t, Vector2 target, float duration)
     {
-        Vector2 diffVector = target - new Vector2(t.position.x, t.position.y);
+        Vector2 diffVector = target - t.anchoredPosition;
         var diffLength = diffVector.magnitude;
         diffVector.Normalize();
         var counter = 0f;

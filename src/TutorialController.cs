@@ -30,6 +30,8 @@ public class TutorialController : MonoBehaviour
 
     public void SceneEnable()
     {
+        // Cleared first, so each enable leaves one listener.
+        Skip.onClick.RemoveAllListeners();
         Skip.onClick.AddListener(() => { HandleSkipClicked("Accomplishments"); });
         // Shown and hidden by scale rather than SetActive, so the object stays active and its
         // coroutines keep running.
