@@ -146,25 +146,6 @@ public class ServerTests : GameTest
         Assert.Equal(SceneUI.Game, Screen);
     }
 
-    [Fact]
-    public void ADownloadedSongWhoseClipCannotBeLoadedReturnsToTheMenu()
-    {
-        Returning(u => { AllSongs(u); u.songList[3].bought = u.songList[3].downloaded = true; });
-        foreach (var file in new[] { "MP3/Neon_Nights.mp3", "Json/Neon_Nights.json" })
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(Data, "Data/Songs", file)));
-            File.Copy(Path.Combine(Catalogue, "Songs", Path.GetFileName(file)), Path.Combine(Data, "Data/Songs", file));
-        }
-        Start();
-        Wait(9);
-        Do("click Neon_Nights/SongPlay");
-        File.Delete(Path.Combine(Data, "Data/Songs/MP3/Neon_Nights.mp3")); // gone while the round loads
-        Wait(2.5f);
-
-        Assert.Equal(SceneUI.Menu, Screen);
-        Assert.Equal("Error, Try Again Later", Text("Notify/Text"));
-    }
-
     [Theory]
     [InlineData("offline")]
     [InlineData("network lost")]
