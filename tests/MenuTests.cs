@@ -8,7 +8,7 @@ using Xunit;
 
 /// <summary>
 /// Start and loading, the tutorial, the unlock panel, the song list, settings, menu navigation,
-/// hearts and the bundled song copy (JOBS.md 1-4, 13, 14, 19, 22).
+/// hearts and the bundled song copy.
 /// </summary>
 public class MenuTests : GameTest, IDisposable
 {
@@ -51,7 +51,7 @@ public class MenuTests : GameTest, IDisposable
         Input.Release();
     }
 
-    // ---------- 1 Start and loading ----------
+    // ---------- Start and loading ----------
 
     [Theory]
     [InlineData(true)]
@@ -89,7 +89,7 @@ public class MenuTests : GameTest, IDisposable
         }
     }
 
-    // ---------- 2 Tutorial ----------
+    // ---------- Tutorial ----------
 
     [Fact]
     public void TutorialSkipPlaysTheTutorialSongAndCatchingEveryNoteWinsIt()
@@ -141,7 +141,7 @@ public class MenuTests : GameTest, IDisposable
         Assert.Equal("Unlock new songs with diamonds or videos", Text("Menu/Unlock/songname"));
     }
 
-    // ---------- 3 Unlock panel ----------
+    // ---------- Unlock panel ----------
 
     [Fact]
     public void UnlockPanelShowsOnceAfterTheTutorialAndUnlockSavesIt()
@@ -167,7 +167,7 @@ public class MenuTests : GameTest, IDisposable
         Assert.False(Menu.Unlock.activeSelf);
     }
 
-    // ---------- 4 Song list ----------
+    // ---------- Song list ----------
 
     [Fact]
     public void SongListShowsRowsStarsAndPlaysABundledSong()
@@ -256,7 +256,7 @@ public class MenuTests : GameTest, IDisposable
         Assert.Null(Text("Notify/Text"));
     }
 
-    // ---------- 13 Settings ----------
+    // ---------- Settings ----------
 
     [Fact]
     public void SettingsSlidersSaveSoundAndMusicAndPauseTheMusic()
@@ -305,7 +305,7 @@ public class MenuTests : GameTest, IDisposable
         Assert.True(Menu.source.isPlaying);
     }
 
-    // ---------- 14 Menu navigation ----------
+    // ---------- Menu navigation ----------
 
     [Fact]
     public void MenuTabsLayersNoticesAndTheExitPrompt()
@@ -394,7 +394,7 @@ public class MenuTests : GameTest, IDisposable
         Assert.False(Controller.ExitGame.activeSelf);
     }
 
-    // ---------- 19 Hearts ----------
+    // ---------- Hearts ----------
 
     [Fact]
     public void HeartsRefillOneAtATimeByTheClockUpToTheMaximum()
@@ -457,7 +457,7 @@ public class MenuTests : GameTest, IDisposable
         Assert.Null(Text("Menu/HeartTimer"));
     }
 
-    // ---------- 22 PreLoadSongData ----------
+    // ---------- PreLoadSongData ----------
 
     [Fact]
     public void FirstRunCopiesTheBundledSongsAndChartsIntoTheDataFolder()

@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 7-10, 20 and the rules they rest on.</summary>
+/// <summary>The round, the revive, the end panels, sharing and the rules they rest on.</summary>
 public class RoundTests : GameTest
 {
     static GameObject[] Notes() => GameObject.FindGameObjectsWithTag("Node");

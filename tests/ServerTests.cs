@@ -12,14 +12,14 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The song server's part of the game: catalogue sync (job 5), song download (job 6), the world
-/// leaderboard (job 16), Facebook login and friends (job 17) and the round's total posted (job 8).
+/// The song server's part of the game: catalogue sync, song download, the world leaderboard,
+/// Facebook login and friends, and the round's total posted.
 /// </summary>
 public class ServerTests : GameTest
 {
     const string Sara = "5529104738291047", Linh = "104857362918274", David = "391028475610293";
 
-    // ---------- job 5: catalogue sync ----------
+    // ---------- catalogue sync ----------
 
     [Fact]
     public void CatalogueSyncAddsNewServerSongsAndDropsOldOnes()
@@ -99,7 +99,7 @@ public class ServerTests : GameTest
         Assert.Equal(taken ? dataVersion : 1, Saved<MetaCollection>("MetaCollection.json").DataVersion);
     }
 
-    // ---------- job 6: song download ----------
+    // ---------- song download ----------
 
     [Fact]
     public void PlayDownloadsTheSongWithProgressThenPlaysIt()
@@ -193,7 +193,7 @@ public class ServerTests : GameTest
         Assert.False(Saved<UserData>("UserData.json").songList[3].downloaded);
     }
 
-    // ---------- job 16: world leaderboard ----------
+    // ---------- world leaderboard ----------
 
     [Fact]
     public void WorldLeaderboardShowsMedalsNumbersAndThePlayersPlace()
@@ -230,7 +230,7 @@ public class ServerTests : GameTest
         Assert.Equal("You are 5% best of the world", Text("PlayerPosition/Text"));
     }
 
-    // ---------- job 17: Facebook login and friends ----------
+    // ---------- Facebook login and friends ----------
 
     [Fact]
     public void FacebookLoginSavesTheUserPostsTheTotalAndRanksFriends()
@@ -277,7 +277,7 @@ public class ServerTests : GameTest
         Assert.Contains("FacebookLogin", Show());
     }
 
-    // ---------- job 8: the round's total posted ----------
+    // ---------- the round's total posted ----------
 
     [Fact]
     public void WonRoundPostsThePlayersTotalToTheLeaderboard()

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 11, 12, 15, 18, 21 and 23.</summary>
+/// <summary>The shop, in-app purchases, the daily reward, ads, analytics and the menu effects.</summary>
 public class ShopTests : GameTest
 {
     T Saved<T>(string file) => JsonConvert.DeserializeObject<T>(File.ReadAllText(Path.Combine(Data, file + ".json")));
