@@ -31,8 +31,8 @@ public class AWSController : Singleton<AWSController> {
 
     private float timer = 0;
     private float timeRefresh = 0;
-    private WebClient webClient;
-    private WebClient webClient1;
+    private WebClient mp3Client;
+    private WebClient jsonClient;
 
     // download
     public bool downloadingMp3 = false;
@@ -50,10 +50,10 @@ public class AWSController : Singleton<AWSController> {
     // certification validate
     private void InitCertificate () {
         ServicePointManager.ServerCertificateValidationCallback =
-            delegate (System.Object a,
-                X509Certificate b,
-                X509Chain c,
-                System.Net.Security.SslPolicyErrors d) { return d == System.Net.Security.SslPolicyErrors.None; };
+            delegate (System.Object sender,
+                X509Certificate certificate,
+                X509Chain chain,
+                SslPolicyErrors sslPolicyErrors) { return sslPolicyErrors == SslPolicyErrors.None; };
     }
 
     // DownloadSongnData
@@ -82,25 +82,25 @@ public class AWSController : Singleton<AWSController> {
             index = DataManager.Instance._UserData.songList.FindIndex (s => s.song == songname);
 
             // download music
-            webClient = new WebClient ();
+            mp3Client = new WebClient ();
             if (!File.Exists (Application.persistentDataPath + songSavePath)) {
                 Directory.CreateDirectory (Application.persistentDataPath + songSavePath);
             }
-            webClient.DownloadFileAsync (
+            mp3Client.DownloadFileAsync (
                 new System.Uri (AWSSongURL + songname + songExtent),
                 Application.persistentDataPath + songSavePath + songname + songExtent);
-            webClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler (ProgressChanged);
-            webClient.DownloadFileCompleted += new AsyncCompletedEventHandler (Completed);
+            mp3Client.DownloadProgressChanged += new DownloadProgressChangedEventHandler (Mp3ProgressChanged);
+            mp3Client.DownloadFileCompleted += new AsyncCompletedEventHandler (Mp3Completed);
 
             // download data
-            webClient1 = new WebClient ();
+            jsonClient = new WebClient ();
             if (!File.Exists (Application.persistentDataPath + dataSavePath)) {
                 Directory.CreateDirectory (Application.persistentDataPath + dataSavePath);
             }
-            webClient1.DownloadFileAsync (new System.Uri (AWSSongURL + songname + dataExtent),
+            jsonClient.DownloadFileAsync (new System.Uri (AWSSongURL + songname + dataExtent),
                 Application.persistentDataPath + dataSavePath + songname + dataExtent);
-            webClient1.DownloadProgressChanged += new DownloadProgressChangedEventHandler (ProgressChanged1);
-            webClient1.DownloadFileCompleted += new AsyncCompletedEventHandler (Completed1);
+            jsonClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler (JsonProgressChanged);
+            jsonClient.DownloadFileCompleted += new AsyncCompletedEventHandler (JsonCompleted);
         }
     }
 
@@ -119,24 +119,24 @@ public class AWSController : Singleton<AWSController> {
         index = songindex;
 
         // download music
-        webClient = new WebClient ();
+        mp3Client = new WebClient ();
         if (!File.Exists (Application.persistentDataPath + songSavePath)) {
             Directory.CreateDirectory (Application.persistentDataPath + songSavePath);
         }
-        webClient.DownloadFileAsync (new System.Uri (AWSSongURL + songname + songExtent),
+        mp3Client.DownloadFileAsync (new System.Uri (AWSSongURL + songname + songExtent),
             Application.persistentDataPath + songSavePath + songname + songExtent);
-        webClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler (ProgressChanged);
-        webClient.DownloadFileCompleted += new AsyncCompletedEventHandler (Completed);
+        mp3Client.DownloadProgressChanged += new DownloadProgressChangedEventHandler (Mp3ProgressChanged);
+        mp3Client.DownloadFileCompleted += new AsyncCompletedEventHandler (Mp3Completed);
 
         // download data
-        webClient1 = new WebClient ();
+        jsonClient = new WebClient ();
         if (!File.Exists (Application.persistentDataPath + dataSavePath)) {
             Directory.CreateDirectory (Application.persistentDataPath + dataSavePath);
         }
-        webClient1.DownloadFileAsync (new System.Uri (AWSSongURL + songname + dataExtent),
+        jsonClient.DownloadFileAsync (new System.Uri (AWSSongURL + songname + dataExtent),
             Application.persistentDataPath + dataSavePath + songname + dataExtent);
-        webClient1.DownloadProgressChanged += new DownloadProgressChangedEventHandler (ProgressChanged1);
-        webClient1.DownloadFileCompleted += new AsyncCompletedEventHandler (Completed1);
+        jsonClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler (JsonProgressChanged);
+        jsonClient.DownloadFileCompleted += new AsyncCompletedEventHandler (JsonCompleted);
     }
 
     public MetaCollection GetMetaCollection () {
@@ -165,22 +165,22 @@ public class AWSController : Singleton<AWSController> {
     }
 
     // download music
-    public void ProgressChanged (object sender, DownloadProgressChangedEventArgs args) {
+    public void Mp3ProgressChanged (object sender, DownloadProgressChangedEventArgs args) {
         downloadingMp3 = true;
         progress = args.ProgressPercentage;
     }
 
-    public void Completed (object sender, AsyncCompletedEventArgs args) {
+    public void Mp3Completed (object sender, AsyncCompletedEventArgs args) {
         downloadingMp3 = false;
         if ((args.Error != null || args.Cancelled) && callFailed) DownloadFailedHandle ();
     }
 
     // download json
-    public void ProgressChanged1 (object sender, DownloadProgressChangedEventArgs args) {
+    public void JsonProgressChanged (object sender, DownloadProgressChangedEventArgs args) {
         downloadingJson = true;
     }
 
-    public void Completed1 (object sender, AsyncCompletedEventArgs args) {
+    public void JsonCompleted (object sender, AsyncCompletedEventArgs args) {
         downloadingJson = false;
         if ((args.Error != null || args.Cancelled) && callFailed) DownloadFailedHandle ();
     }
@@ -237,8 +237,8 @@ public class AWSController : Singleton<AWSController> {
     private void DownloadFailedHandle () {
         callFailed = false;
         callDone = false;
-        webClient.CancelAsync ();
-        webClient1.CancelAsync ();
+        mp3Client.CancelAsync ();
+        jsonClient.CancelAsync ();
         if (tmpTransform != null) {
             tmpTransform.GetComponent<Image> ().color = new Color32 (255, 255, 255, 255);
             tmpTransform.GetChild (1).gameObject.SetActive (false);
@@ -249,7 +249,7 @@ public class AWSController : Singleton<AWSController> {
     }
 
     IEnumerator LoadClip (string songname) {
-        string path = "file://" + Application.persistentDataPath + "/Data/Songs/MP3/" + songname + ".mp3";
+        string path = "file://" + Application.persistentDataPath + songSavePath + songname + songExtent;
         WWW www = new WWW (path);
         yield return www;
         if (!string.IsNullOrEmpty (www.error)) {
