@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The game's sound effects. Each PlaySound plays its SoundDefine while sound is on.
+/// The game's sound effects. Each Play...Sound method plays its SoundDefine while sound is on.
 /// </summary>
 public class AudioController : Singleton<AudioController>
 {
@@ -16,10 +16,10 @@ public class AudioController : Singleton<AudioController>
         }
     }
 
-    public void PlaySound() => Play(0);
-    public void PlaySound1() => Play(1);
-    public void PlaySound2() => Play(2);
-    public void PlaySound3() => Play(3);
-    public void PlaySound4() => Play(4);
-    public void PlaySound5() => Play(5);
+    public void PlayNoteSound() => Play(0);
+    public void PlayClickSound() => Play(1);
+    public void PlayReadySound() => Play(2);
+    public void PlayGoSound() => Play(3);
+    public void PlayWinSound() => Play(4);
+    public void PlayEndSound() => Play(5);
 }

@@ -645,7 +645,7 @@ public class DataManager : Singleton<DataManager>
     public void HandleEquipedClicked(int index) // Xu li su kien chon blockbar trong shop
     {
 
-        Singleton<AudioController>.Instance.PlaySound1();
+        Singleton<AudioController>.Instance.PlayClickSound();
         // Items not bought are only redrawn. Equipping a bought one unequips every other item with
         // a different name, so only one bar is equipped at a time.
         if (ShopData.BlockBar[index].bought)
@@ -671,7 +671,7 @@ public class DataManager : Singleton<DataManager>
     {
         Singleton<FirebaseController>.Instance.AnalyticsPlayerEvent("Unlock Blockbar: " + barname);
         Singleton<UnityAnalyticsController>.Instance.AnalyticsPlayerEvent("Unlock Blockbar: " + barname);
-        Singleton<AudioController>.Instance.PlaySound1();
+        Singleton<AudioController>.Instance.PlayClickSound();
 
         // ShopData is reloaded from disk first, so the bought check uses the saved state.
         var path = DefinePlatform(ShopDataFile);
@@ -695,7 +695,7 @@ public class DataManager : Singleton<DataManager>
     /// </summary>
     public void HandleEquipedBackgroundClicked(int index) // handle evnt equiped background
     {
-        Singleton<AudioController>.Instance.PlaySound1();
+        Singleton<AudioController>.Instance.PlayClickSound();
         if (ShopData.Background[index].bought)
         {
             ShopData.Background[index].equiped = true;
@@ -720,7 +720,7 @@ public class DataManager : Singleton<DataManager>
     {
         Singleton<FirebaseController>.Instance.AnalyticsPlayerEvent("Unlock Background: " + barname);
         Singleton<UnityAnalyticsController>.Instance.AnalyticsPlayerEvent("Unlock Background: " + barname);
-        Singleton<AudioController>.Instance.PlaySound1();
+        Singleton<AudioController>.Instance.PlayClickSound();
         // ShopData is re-read from disk first, so the bought check uses the saved state.
         var path = DefinePlatform(ShopDataFile);
         var json = File.ReadAllText(path);
@@ -744,7 +744,7 @@ public class DataManager : Singleton<DataManager>
     {
         Singleton<FirebaseController>.Instance.AnalyticsPlayerEvent("Unlock Song: " + songname);
         Singleton<UnityAnalyticsController>.Instance.AnalyticsPlayerEvent("Unlock Song: " + songname);
-        Singleton<AudioController>.Instance.PlaySound1();
+        Singleton<AudioController>.Instance.PlayClickSound();
         // The profile is re-read from disk before the purchase, replacing unsaved in-memory
         // changes.
         var path = DefinePlatform(UserDataFile);

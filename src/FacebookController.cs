@@ -36,7 +36,7 @@ public class FacebookController : MonoBehaviour
 
     void Login()
     {
-        Singleton<AudioController>.Instance.PlaySound1();
+        Singleton<AudioController>.Instance.PlayClickSound();
         FB.LogInWithReadPermissions(new List<string> { "public_profile", "user_friends" }, result =>
         {
             if (result.Cancelled || !string.IsNullOrEmpty(result.Error))

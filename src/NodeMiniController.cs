@@ -48,13 +48,13 @@ public class NodeMiniController : MonoBehaviour {
         if (transform.position.x >= trns.x - 0.3f && transform.position.x <= trns.x + 0.3f &&
             transform.position.y <= GameSetting.GameEnd) {
             Singleton<PianoController>.Instance.OnPerfectChange(NodeType.Mini, transform.position, 1);
-            Singleton<AudioController>.Instance.PlaySound();
+            Singleton<AudioController>.Instance.PlayNoteSound();
             Destroy(gameObject);
         }
         else if (transform.position.x >= trns.x - 1f && transform.position.x <= trns.x + 1f &&
                  transform.position.y <= GameSetting.GameEnd) {
             Singleton<PianoController>.Instance.OnScoreChange(NodeType.Mini, transform.position);
-            Singleton<AudioController>.Instance.PlaySound();
+            Singleton<AudioController>.Instance.PlayNoteSound();
             Destroy(gameObject);
         }
     }

@@ -276,7 +276,7 @@ public class PianoController : Singleton<PianoController>
 
         if(!GameSetting.EndlessMode)
         {
-            AudioController.Instance.PlaySound2();
+            AudioController.Instance.PlayReadySound();
         }
 
     }
@@ -386,7 +386,7 @@ public class PianoController : Singleton<PianoController>
     {
         btnReplay.onClick.AddListener(() =>
         {
-            AudioController.Instance.PlaySound1();
+            AudioController.Instance.PlayClickSound();
             if (restartable)
             {
                 ReplayGame();
@@ -402,7 +402,7 @@ public class PianoController : Singleton<PianoController>
 
         btnMenu.onClick.AddListener(() =>
         {
-            AudioController.Instance.PlaySound1();
+            AudioController.Instance.PlayClickSound();
             if (menuable)
             {
                 var data = DataManager.Instance._UserData;
@@ -429,7 +429,7 @@ public class PianoController : Singleton<PianoController>
 
         btnReplayw.onClick.AddListener(() =>
         {
-            AudioController.Instance.PlaySound1();
+            AudioController.Instance.PlayClickSound();
             if (restartable)
             {
                 ReplayGame();
@@ -444,7 +444,7 @@ public class PianoController : Singleton<PianoController>
 
         btnMenuw.onClick.AddListener(() =>
         {
-            AudioController.Instance.PlaySound1();
+            AudioController.Instance.PlayClickSound();
             if (menuable)
             {
                 var data = DataManager.Instance._UserData;
@@ -471,7 +471,7 @@ public class PianoController : Singleton<PianoController>
 
         btnRewindbyAds.onClick.AddListener(() =>
         {
-            AudioController.Instance.PlaySound1();
+            AudioController.Instance.PlayClickSound();
 
             if (CheckInternet())
             {
@@ -484,13 +484,13 @@ public class PianoController : Singleton<PianoController>
 
         btnRewindbyCash.onClick.AddListener(() =>
         {
-            AudioController.Instance.PlaySound1();
+            AudioController.Instance.PlayClickSound();
             RewindByCash();
         });
 
         btnCloseRewind.onClick.AddListener(() =>
         {
-            AudioController.Instance.PlaySound1();
+            AudioController.Instance.PlayClickSound();
             StartCoroutine(CloseRewindPanel(rewindType));
         });
 
@@ -704,7 +704,7 @@ public class PianoController : Singleton<PianoController>
         textTutorial.enabled = false;
         textTutorial.gameObject.SetActive(false);
         HandTutorial.enabled = false;
-        AudioController.Instance.PlaySound3();
+        AudioController.Instance.PlayGoSound();
         txtScore.enabled = true;
         scoreText.gameObject.SetActive(true);
         if (!GameSetting.EndlessMode)
@@ -774,7 +774,7 @@ public class PianoController : Singleton<PianoController>
                 rewindType = RewindType.Gameover;
                 audioSource.Pause();
                 FindAllNodes();
-                AudioController.Instance.PlaySound5();
+                AudioController.Instance.PlayEndSound();
                 StartCoroutine(RewindPanel(rewindType));
 
             }
@@ -784,7 +784,7 @@ public class PianoController : Singleton<PianoController>
                 callEnd = true;
                 audioSource.Pause();
                 FindAllNodes();
-                AudioController.Instance.PlaySound5();
+                AudioController.Instance.PlayEndSound();
                 StartCoroutine(RewindPanel(rewindType));
             }
         }
@@ -1114,7 +1114,7 @@ public class PianoController : Singleton<PianoController>
     }
     void PlayHandShake()
     {
-        AudioController.Instance.PlaySound4();
+        AudioController.Instance.PlayWinSound();
     }
 
     void EndlessMode()
@@ -1590,7 +1590,7 @@ public class PianoController : Singleton<PianoController>
         data.passedtutorial = true;
         DataManager.Instance.SaveData(data, DataManager.Instance.UserDataFile);
         panelGamewin.SetActive(true);
-        AudioController.Instance.PlaySound4();
+        AudioController.Instance.PlayWinSound();
         txtSongNamew.text = "Accomplishments";
         txtEndgameTotalScorew.enabled = true;
         txtEndgameTotalScorew.text = "Score : " + score.ToString();

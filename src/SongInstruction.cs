@@ -27,7 +27,7 @@ public class SongInstruction : MonoBehaviour
         UserData data = Singleton<DataManager>.Instance._UserData;
         data.passedunlook = true;
         Singleton<DataManager>.Instance.SaveData(data, Singleton<DataManager>.Instance.UserDataFile);
-        Singleton<AudioController>.Instance.PlaySound1();
+        Singleton<AudioController>.Instance.PlayClickSound();
         Singleton<UIManager>.Instance.Unlock.SetActive(false);
     }
 }

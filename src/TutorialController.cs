@@ -43,7 +43,7 @@ public class TutorialController : MonoBehaviour
     {
         Singleton<FirebaseController>.Instance.AnalyticsPlayerEvent("Play Accomplishments");
         Singleton<UnityAnalyticsController>.Instance.AnalyticsPlayerEvent("Play Accomplishments");
-        Singleton<AudioController>.Instance.PlaySound1();
+        Singleton<AudioController>.Instance.PlayClickSound();
         GameSetting.SongName = songname;
         StartCoroutine(PlayTutorial());
     }

@@ -317,14 +317,14 @@ public class UIManager : Singleton<UIManager>
         //Menu State
         nBtnRanking.onClick.AddListener(() =>
         {
-            Singleton<AudioController>.Instance.PlaySound1();
+            Singleton<AudioController>.Instance.PlayClickSound();
             ChangeTabs(Tab.Ranking);
             SetLayerMenu(Layer.Exit);
         });
 
         nBtnShopping.onClick.AddListener(() =>
         {
-            Singleton<AudioController>.Instance.PlaySound1();
+            Singleton<AudioController>.Instance.PlayClickSound();
             ChangeTabs(Tab.Bar);
             SetLayerMenu(Layer.Shop);
             nBtnBackground.gameObject.GetComponent<SetActiveButton>().SetInActive();
@@ -333,14 +333,14 @@ public class UIManager : Singleton<UIManager>
 
         nBtnSetting.onClick.AddListener(() =>
         {
-            Singleton<AudioController>.Instance.PlaySound1();
+            Singleton<AudioController>.Instance.PlayClickSound();
             ChangeTabs(Tab.Setting);
             SetLayerMenu(Layer.Exit);
         });
 
         nBtnBackground.onClick.AddListener(() =>
         {
-            Singleton<AudioController>.Instance.PlaySound1();
+            Singleton<AudioController>.Instance.PlayClickSound();
             ChangeTabs(Tab.Background);
             SetLayerMenu(Layer.Shop);
             nBtnBackground.gameObject.GetComponent<SetActiveButton>().SetActive();
@@ -348,7 +348,7 @@ public class UIManager : Singleton<UIManager>
         });
         nBtnBlockbar.onClick.AddListener(() =>
         {
-            Singleton<AudioController>.Instance.PlaySound1();
+            Singleton<AudioController>.Instance.PlayClickSound();
             ChangeTabs(Tab.Bar);
             SetLayerMenu(Layer.Shop);
             nBtnBackground.gameObject.GetComponent<SetActiveButton>().SetInActive();
@@ -357,13 +357,13 @@ public class UIManager : Singleton<UIManager>
 
         nBtnExitShop.onClick.AddListener(() =>
         {
-            Singleton<AudioController>.Instance.PlaySound1();
+            Singleton<AudioController>.Instance.PlayClickSound();
             ChangeTabs(Tab.Music);
             SetLayerMenu(Layer.Menu);
         });
         nBtnExitAll.onClick.AddListener(() =>
         {
-            Singleton<AudioController>.Instance.PlaySound1();
+            Singleton<AudioController>.Instance.PlayClickSound();
             ChangeTabs(Tab.Music);
             SetLayerMenu(Layer.Menu);
         });
@@ -371,27 +371,27 @@ public class UIManager : Singleton<UIManager>
         //Tab Button
         BtnMusic.onClick.AddListener(() =>
         {
-            Singleton<AudioController>.Instance.PlaySound1();
+            Singleton<AudioController>.Instance.PlayClickSound();
             ChangeTabs(Tab.Music);
         });
         BtnBar.onClick.AddListener(() =>
         {
-            Singleton<AudioController>.Instance.PlaySound1();
+            Singleton<AudioController>.Instance.PlayClickSound();
             ChangeTabs(Tab.Bar);
         });
         BtnBackground.onClick.AddListener(() =>
         {
-            Singleton<AudioController>.Instance.PlaySound1();
+            Singleton<AudioController>.Instance.PlayClickSound();
             ChangeTabs(Tab.Background);
         });
         BtnRanking.onClick.AddListener(() =>
         {
-            Singleton<AudioController>.Instance.PlaySound1();
+            Singleton<AudioController>.Instance.PlayClickSound();
             ChangeTabs(Tab.Ranking);
         });
         BtnSetting.onClick.AddListener(() =>
         {
-            Singleton<AudioController>.Instance.PlaySound1();
+            Singleton<AudioController>.Instance.PlayClickSound();
             ChangeTabs(Tab.Setting);
         });
 
@@ -1119,7 +1119,7 @@ public class UIManager : Singleton<UIManager>
         if (songname.Equals("JustBe") || songname.Equals("Accomplishments") || songname.Equals("Trap_To_The_Future"))
         {
             source.Stop();
-            Singleton<AudioController>.Instance.PlaySound1();
+            Singleton<AudioController>.Instance.PlayClickSound();
             GameSetting.SongName = songname;
             GameSetting.SongIndex = songindex;
             Loading.SetActive(true);
@@ -1146,7 +1146,7 @@ public class UIManager : Singleton<UIManager>
                 else
                 {
                     print("download song and/or data");
-                    Singleton<AudioController>.Instance.PlaySound1();
+                    Singleton<AudioController>.Instance.PlayClickSound();
                     Singleton<GameController>.Instance.ChangeScene("Downloading");
                     Singleton<AWSController>.Instance.DownloadSongnData(songname, songindex);
                     GameSetting.SongName = songname;
@@ -1161,7 +1161,7 @@ public class UIManager : Singleton<UIManager>
                 // songList.
                 if (Singleton<DataManager>.Instance._UserData.songList[songindex].downloaded == true)
                 {
-                    Singleton<AudioController>.Instance.PlaySound1();
+                    Singleton<AudioController>.Instance.PlayClickSound();
                     string path = Application.persistentDataPath + "/Data/Songs/Json/" + songname + ".json";
                     string json = File.ReadAllText(path);
                     // A JSON file shorter than 10 characters is treated as a failed or empty
@@ -1175,7 +1175,7 @@ public class UIManager : Singleton<UIManager>
                         }
                         else
                         {
-                            Singleton<AudioController>.Instance.PlaySound1();
+                            Singleton<AudioController>.Instance.PlayClickSound();
                             Singleton<GameController>.Instance.ChangeScene("Downloading");
                             Singleton<AWSController>.Instance.DownloadSongnData(songname, songindex);
                             GameSetting.SongName = songname;
@@ -1184,7 +1184,7 @@ public class UIManager : Singleton<UIManager>
                     }
                     else
                     {
-                        Singleton<AudioController>.Instance.PlaySound1();
+                        Singleton<AudioController>.Instance.PlayClickSound();
                         // Volume is muted instead of stopping playback, so the clip keeps running
                         // during the 2 second loading delay.
                         source.volume = 0f;
@@ -1207,7 +1207,7 @@ public class UIManager : Singleton<UIManager>
                     }
                     else
                     {
-                        Singleton<AudioController>.Instance.PlaySound1();
+                        Singleton<AudioController>.Instance.PlayClickSound();
                         Singleton<GameController>.Instance.ChangeScene("Downloading");
                         Singleton<AWSController>.Instance.DownloadSongnData(songname, songindex);
                         GameSetting.SongName = songname;

@@ -30,7 +30,7 @@ public class UnityPurchaser : Singleton<UnityPurchaser>
 
     void Buy(string productId, Action<UserData> grant)
     {
-        Singleton<AudioController>.Instance.PlaySound1();
+        Singleton<AudioController>.Instance.PlayClickSound();
         Store.Purchase(productId, paid =>
         {
             if (!paid)
