@@ -35,15 +35,10 @@ public class PianoController : Singleton<PianoController>
     public AudioSource audioSource;
     [Header("Variable")]
     private int index;
-    [Header("Variable")]
     private int nodeCount;
-    [Header("Variable")]
     private int nodeGift;
-    [Header("Variable")]
     private int nodeCounting;
-    [Header("Variable")]
     private int nodeChange;
-    [Header("Variable")]
     private int endlessCounter;
     private GameObject[] PerfectTextObj = new GameObject[4];
     #endregion
@@ -362,12 +357,12 @@ public class PianoController : Singleton<PianoController>
     void SetupBackground()
     {
 
-        for (uint i = 0; i < BackgroundsAnim.Count(); i++)
+        for (int i = 0; i < BackgroundsAnim.Count(); i++)
         {
             if(GameSetting.Background.Contains((i+1).ToString()))
             {
                 Destroy(BackgroundAnim);
-                BackgroundAnim = (GameObject)Instantiate(BackgroundsAnim[(int)i], this.BackgroundTransform);
+                BackgroundAnim = Instantiate(BackgroundsAnim[i], this.BackgroundTransform);
             }
         }
     }
@@ -758,7 +753,7 @@ public class PianoController : Singleton<PianoController>
             // real-time lengths.
             Time.timeScale = 1;
             // The revive countdown starts at 10 seconds, matching the wait in HideRewindPanel.
-            rewindcounter = 10;
+            rewindcounter = GameSetting.RewindTimeCounter;
             StopAllCoroutines();
             if (!GameSetting.EndlessMode)
             {
@@ -919,8 +914,7 @@ public class PianoController : Singleton<PianoController>
         {
             // The revive price grows with each revive already used in this round: base × (1 +
             // rewindTime). For example, with base 10 and two revives used, the price is 30.
-            int tempValue = GameSetting.RewindCashValue * (1 + rewindTime);
-            rewindCashValue = tempValue;
+            rewindCashValue = GameSetting.RewindCashValue * (1 + rewindTime);
         }
 
         txtRewindCash.text = "x" + rewindCashValue;
@@ -932,7 +926,7 @@ public class PianoController : Singleton<PianoController>
     public IEnumerator HideRewindPanel(RewindType type)
     {
         // The 10 seconds match rewindcounter, which Update counts down on the panel.
-        yield return new WaitForSeconds(10);
+        yield return new WaitForSeconds(GameSetting.RewindTimeCounter);
         BlockBarObj.GetComponent<SpriteRenderer>().sortingOrder = 0;
         // A revive during the 10-second window sets rewindSuccess, which cancels the automatic
         // close. The sorting order is still restored either way.
@@ -1106,9 +1100,9 @@ public class PianoController : Singleton<PianoController>
         // first endless loop starts 9.5s later.
         GameSetting.EndlessMode = true;
         count = true;
-        GameObject temp = (GameObject)Instantiate(NodeBig);
+        GameObject bigNode = Instantiate(NodeBig);
         float random = UnityEngine.Random.Range(1.6f, 4f);
-        temp.transform.position = new Vector3(random, GameSetting.GameHeight + 2, 0f);
+        bigNode.transform.position = new Vector3(random, GameSetting.GameHeight + 2, 0f);
         Invoke("EndlessMode", 9.5f);
         Invoke("PlayHandShake", 1f);
     }
@@ -1162,7 +1156,7 @@ public class PianoController : Singleton<PianoController>
         }
         else if (timeSub <= 0.1f)
         {
-            width = 0.0333333343f * GameSetting.InstantWidth;
+            width = (1f / 30) * GameSetting.InstantWidth;
         }
 
 
@@ -1173,20 +1167,20 @@ public class PianoController : Singleton<PianoController>
 
         if (GameSetting.PosGenPrevious != 0)
         {
-            pos = (float)(GameSetting.PosGenPrevious + width);
+            pos = GameSetting.PosGenPrevious + width;
         }
         #endregion
 
         #region Random
-        float temp = UnityEngine.Random.Range(0f, 1f);
-        float temp1 = UnityEngine.Random.Range(0f, 1f);
+        float stepSide = UnityEngine.Random.Range(0f, 1f);
+        float jitterSide = UnityEngine.Random.Range(0f, 1f);
 
         // The value 1000 marks the first note of a round, so that note always spawns at half of
         // InstantWidth and seeds PosGenPrevious for the notes after it.
         if (timeSub == 1000)
         {
             width = GameSetting.InstantWidth / 2f;
-            temp = 1;
+            stepSide = 1;
             GameSetting.PosGenPrevious = width;
 
             return width;
@@ -1194,22 +1188,18 @@ public class PianoController : Singleton<PianoController>
 
 
         // A coin flip decides whether the step goes left or right.
-        if (temp <= 0.5f)
+        if (stepSide <= 0.5f)
         {
             width = -width;
-        }
-        if (temp > 0.5f)
-        {
-            width = width;
         }
 
         // Adds an integer jitter of 0 up to GameWidth/120, on the same side as a second coin flip.
         // With GameWidth 720 the jitter is a whole number from 0 to 5.
-        if (temp1 <= 0.5f)
+        if (jitterSide <= 0.5f)
         {
             pos = -Mathf.Floor(UnityEngine.Random.Range(0f, 1f) * (GameSetting.GameWidth / 120f)) + GameSetting.PosGenPrevious + width;
         }
-        if (temp1 > 0.5f)
+        if (jitterSide > 0.5f)
         {
             pos = Mathf.Floor(UnityEngine.Random.Range(0f, 1f) * (GameSetting.GameWidth / 120f)) + GameSetting.PosGenPrevious + width;
         }
@@ -1245,7 +1235,7 @@ public class PianoController : Singleton<PianoController>
             }
             else if (timeSub <= 0.1f)
             {
-                pos = pos + 0.0666666701f * GameSetting.InstantWidth;
+                pos = pos + (1f / 15) * GameSetting.InstantWidth;
                 GameSetting.PosGenPrevious = pos;
                 return pos;
             }
@@ -1280,7 +1270,7 @@ public class PianoController : Singleton<PianoController>
             }
             else if (timeSub <= 0.1f)
             {
-                pos = pos - 0.0666666701f * GameSetting.InstantWidth;
+                pos = pos - (1f / 15) * GameSetting.InstantWidth;
                 GameSetting.PosGenPrevious = pos;
                 return pos;
             }
@@ -1484,7 +1474,7 @@ public class PianoController : Singleton<PianoController>
         for (int i = 0; i < num; ++i)
         {
             yield return new WaitForSeconds(0.02f);
-            GameObject go = Instantiate(parNormal, new Vector3(trns.x, trns.y + offsetY, trns.z), Quaternion.identity) as GameObject;
+            GameObject go = Instantiate(parNormal, new Vector3(trns.x, trns.y + offsetY, trns.z), Quaternion.identity);
             go.GetComponent<SpriteRenderer>().color = color[UnityEngine.Random.Range(0, color.Length)];
             float rndS = UnityEngine.Random.Range(0.4f, 0.8f);
             go.transform.localScale = new Vector3(rndS, rndS, rndS);
@@ -1500,7 +1490,7 @@ public class PianoController : Singleton<PianoController>
         for (int i = 0; i < num; ++i)
         {
             yield return new WaitForSeconds(0.02f);
-            GameObject go = Instantiate(parPerfect, new Vector3(trns.x, trns.y + offsetY, trns.z), Quaternion.identity) as GameObject;
+            GameObject go = Instantiate(parPerfect, new Vector3(trns.x, trns.y + offsetY, trns.z), Quaternion.identity);
             go.GetComponent<SpriteRenderer>().color = color[UnityEngine.Random.Range(0, color.Length)];
             float rndS = UnityEngine.Random.Range(0.4f, 0.8f);
             go.transform.localScale = new Vector3(rndS, rndS, rndS);
@@ -1703,12 +1693,12 @@ public class PianoController : Singleton<PianoController>
         txtEndgameTotalScorew.text = "Score:" + score.ToString();
 
         // The perfect ratio uses only the normal-pass perfects over one song's notes, floored.
-        int ratio = Mathf.RoundToInt(Mathf.Floor((float)GameSetting.PerfectInNornamMode / (float)nodeCount * 100));
+        int ratio = Mathf.RoundToInt(Mathf.Floor((float)GameSetting.PerfectInNornamMode / nodeCount * 100));
         txtPerfectRatiow.text = "Perfect:" + ratio + " %";
 
         // The total ratio spreads perfects over every loop played. For example, 150 perfects over
         // 100 notes with 1 endless loop gives floor(150/200 × 100) = 75.
-        int tRatio = Mathf.RoundToInt(Mathf.Floor((float)perfect / ((float)nodeCount + endlessCounter * nodeCount) * 100));
+        int tRatio = Mathf.RoundToInt(Mathf.Floor((float)perfect / (nodeCount + endlessCounter * nodeCount) * 100));
         txtTotalPerfecrRatiow.text = "Total Perfect:" + tRatio + " %";
 
         txtEndgameTotalScorew.text = "Total Score:" + score;
@@ -1817,7 +1807,7 @@ public class PianoController : Singleton<PianoController>
         else
         {
             // The ratio is floored. A counter of zero is handled above with a plain 0%.
-            int ratio = Mathf.RoundToInt(Mathf.Floor((float)GameSetting.CurrentPerfect / (float)counter * 100));
+            int ratio = Mathf.RoundToInt(Mathf.Floor((float)GameSetting.CurrentPerfect / counter * 100));
             txtPerfectRatio.text = "Perfect:" + ratio + " %";
         }
         txtBestScore.text = "Best Score:" + highscore;
