@@ -510,9 +510,9 @@ public class UIManager : Singleton<UIManager>
         TabSelected.GetComponent<Image>().sprite = tabimg[imgindex];
     }
 
-    void ReleasePanel(GameObject go, bool args)
+    void ReleasePanel(GameObject go, bool show)
     {
-        if (args)
+        if (show)
         {
             go.transform.localScale = new Vector3(1, 1, 1);
             // The visualizer is hidden only on the Ranking panel. This switch matches the exact
@@ -603,11 +603,11 @@ public class UIManager : Singleton<UIManager>
     }
 
 
-    public void SaveSound(float args)
+    public void SaveSound(float value)
     {
         // Only an exact slider value of 1 counts as on. Any other value, including values in
         // between, saves "0".
-        if (args == 1)
+        if (value == 1)
         {
             PlayerPrefs.SetString(GameConstant.soundVolumn, "1");
             SoundImage[0].SetActive(true);
@@ -628,9 +628,9 @@ public class UIManager : Singleton<UIManager>
             GameSetting.Sound = false;
         }
     }
-    public void SaveMusic(float args)
+    public void SaveMusic(float value)
     {
-        if (args == 1)
+        if (value == 1)
         {
             PlayerPrefs.SetString(GameConstant.musicVolumn, "1");
             MusicImage[0].SetActive(true);
@@ -1017,7 +1017,7 @@ public class UIManager : Singleton<UIManager>
                     {
                         // The float cast keeps the division from truncating to 0. The result is
                         // truncated to an int before being subtracted from 100.
-                        playerPos = 100 - ((int)(((float)playerNo / (float)lstscore.Count) * 100.0f));
+                        playerPos = 100 - ((int)(((float)playerNo / lstscore.Count) * 100.0f));
                         PlayerPosition.GetComponentInChildren<Text>().text = "You are " + playerPos.ToString() + "% best of the world";
                     }
                     else
@@ -1162,7 +1162,7 @@ public class UIManager : Singleton<UIManager>
                 if (Singleton<DataManager>.Instance._UserData.songList[songindex].downloaded == true)
                 {
                     Singleton<AudioController>.Instance.PlayClickSound();
-                    string path = Application.persistentDataPath + "/Data/Songs/Json/" + songname + ".json";
+                    string path = Application.persistentDataPath + dataSavePath + songname + dataExtent;
                     string json = File.ReadAllText(path);
                     // A JSON file shorter than 10 characters is treated as a failed or empty
                     // download and is fetched again instead of being played.
@@ -1241,10 +1241,10 @@ public class UIManager : Singleton<UIManager>
         Diamond.text = data.diamond + "";
     }
 
-    public void SetHeartTimer(string args)
+    public void SetHeartTimer(string time)
     {
         HeartTimer.enabled = true;
-        HeartTimer.text = args;
+        HeartTimer.text = time;
     }
 
     public void HideHeartTimer()
@@ -1271,7 +1271,7 @@ public class UIManager : Singleton<UIManager>
         }
         else
         {
-            string path = "file://" + Application.persistentDataPath + "/Data/Songs/MP3/" + songname + ".mp3";
+            string path = "file://" + Application.persistentDataPath + songSavePath + songname + songExtent;
             WWW www = new WWW(path);
             yield return www;
             if (!string.IsNullOrEmpty(www.error))
