@@ -197,15 +197,15 @@ public class DataManager : Singleton<DataManager>
             {
                 string jsontext = File.ReadAllText(metapath);
                 string jsonsongtext = File.ReadAllText(songlstpath);
-                MetaCollection metacollection1 = JsonConvert.DeserializeObject<MetaCollection>(jsontext);
-                SongListSrvs songlst2 = JsonConvert.DeserializeObject<SongListSrvs>(jsonsongtext);
+                MetaCollection savedMetaCollection = JsonConvert.DeserializeObject<MetaCollection>(jsontext);
+                SongListSrvs savedSongList = JsonConvert.DeserializeObject<SongListSrvs>(jsonsongtext);
                 // A higher server GameVersion takes precedence. In that case the saved files are
                 // left as they are and IsOutDate keeps its previous value.
-                if (metacollection1.GameVersion < metaCollection.GameVersion) // neu game version duoc tang len, can Open Playstore de update
+                if (savedMetaCollection.GameVersion < metaCollection.GameVersion) // neu game version duoc tang len, can Open Playstore de update
                 {
                     print(" Open Playstore to update game ");
                 }
-                else if (metacollection1.GameVersion == metaCollection.GameVersion && metacollection1.DataVersion < metaCollection.DataVersion)
+                else if (savedMetaCollection.GameVersion == metaCollection.GameVersion && savedMetaCollection.DataVersion < metaCollection.DataVersion)
                 {
                     print(" Download new Data ");
                     File.WriteAllText(metapath, JsonConvert.SerializeObject(metaCollection));
