@@ -63,7 +63,7 @@ public class BackgroundDefine : MonoBehaviour
                         {
                             // The index is stored globally before the ad so the reward callback
                             // knows which item to unlock.
-                            GameSetting.RewardVideoIndex = (int)Data.index;
+                            GameSetting.RewardVideoIndex = Data.index;
                             AdsService.Instance.ShowRewardedVideoAds(TypeReward.Background);
                         }
                         else

@@ -57,7 +57,7 @@ public class BarDefine : MonoBehaviour
                         if (CheckInternet())
                         {
                             // Stored before showing the ad so the reward handler can find the bar.
-                            GameSetting.RewardVideoIndex = (int)Data.index;
+                            GameSetting.RewardVideoIndex = Data.index;
                             AdsService.Instance.ShowRewardedVideoAds(TypeReward.Bar);
                         }
                         else

@@ -129,7 +129,7 @@ public class CellDefine : MonoBehaviour
                     if (CheckInternet())
                     {
                         // Saved globally before the ad so the reward callback unlocks this song.
-                        GameSetting.RewardVideoIndex = (int)Data.index;
+                        GameSetting.RewardVideoIndex = Data.index;
                         AdsService.Instance.ShowRewardedVideoAds(TypeReward.Song);
                     }
                     else

@@ -43,8 +43,7 @@ public class NodeController : MonoBehaviour
         spriteRenderer.sortingOrder = nodeOrder;
         v3Pos = transform.position;
         stretch = GameSetting.GameHeight - GameSetting.HeightTool - 4.25f;
-        // The second term is zero, so veloAfter equals stretch / time.
-        veloAfter = (stretch / (time)) + (0f) * (stretch / (time));
+        veloAfter = stretch / time;
     }
 
     // Update is called once per frame

@@ -19,7 +19,7 @@ public class ParGamePlay : Singleton<ParGamePlay>
         timer += Time.deltaTime;
         if(timer > limit)
         {
-            GameObject go = Instantiate(square, parent);
+            Instantiate(square, parent);
             // Later gaps are random from 3 to 6 seconds; the first is 4.
             limit = Random.Range(3f, 6f);
             timer = 0;
@@ -29,6 +29,6 @@ public class ParGamePlay : Singleton<ParGamePlay>
 
     public void CreateStart()
     {
-        GameObject go = Instantiate(star, parent);
+        Instantiate(star, parent);
     }
 }

@@ -11,7 +11,7 @@ public class ParticleMainmenu : MonoBehaviour
        // One particle per second; resetting to 0 drops any overshoot past a second.
        if(timer > 1)
         {
-            GameObject go = Instantiate(par, particles);
+            Instantiate(par, particles);
             timer = 0;
         }
         

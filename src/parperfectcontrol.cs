@@ -45,7 +45,7 @@ public class parperfectcontrol : MonoBehaviour
     void Update()
     {
         // Pull is 1.2 times that of parcontrol, so these particles fall faster.
-        rb.velocity -= new Vector2(0f, 5f) * ((float)120 /100 ) * Time.deltaTime*(GameSetting.particleNormalSpeed/speedByTime);
+        rb.velocity -= new Vector2(0f, 5f) * 1.2f * Time.deltaTime*(GameSetting.particleNormalSpeed/speedByTime);
 
         // Fades over the last 1.5 units above the destroy line, then is removed.
         if (transform.position.y <= GameSetting.GameEnd - 1)
