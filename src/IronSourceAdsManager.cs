@@ -459,11 +459,11 @@ public class IronSourceAdsManager : Singleton<IronSourceAdsManager>
 
     //Invoked when the RewardedVideo ad view has rewarded the user.
     //All Ad sizes and ad units, including IronSource ad unit triggers this action (IronSource ad unit is fullscreen by default).
-    void RewardedVideoAdRewardedEvent(IronSourcePlacement ssp)
+    void RewardedVideoAdRewardedEvent(IronSourcePlacement placement)
     {
         if (AdsService.Instance.isCanShowLog)
-            UnityEngine.Debug.Log("I got RewardedVideoAdRewardedEvent, amount = " + ssp.getRewardAmount() +
-                                  " name = " + ssp.getRewardName());
+            UnityEngine.Debug.Log("I got RewardedVideoAdRewardedEvent, amount = " + placement.getRewardAmount() +
+                                  " name = " + placement.getRewardName());
 
         // Reports a granted reward. RewardedVideoAdClosedEvent reports JUST_CLOSE separately, so
         // AdsService receives both results whenever both events arrive for one view.

@@ -35,14 +35,14 @@ public class PreGameDownloading : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// args is appended as given, so callers pass a whole percentage such as 42, shown as
+	/// percent is appended as given, so callers pass a whole percentage such as 42, shown as
 	/// "Downloading ... 42 %".
 	/// </summary>
-	public void ShowProgress(int args) {
-		progress.text = "Downloading ... " + args + " %";
+	public void ShowProgress(int percent) {
+		progress.text = "Downloading ... " + percent + " %";
 	}
 
-	public void ShowError(string arg) {
-		progress.text = arg;
+	public void ShowError(string message) {
+		progress.text = message;
 	}
 }

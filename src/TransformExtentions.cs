@@ -56,15 +56,15 @@ public static class TransformExtentions
             yield return null;
         }
     }
-    public static IEnumerator Move(this Vector3 pos, Vector3 tar, float dur)
+    public static IEnumerator Move(this Vector3 pos, Vector3 target, float duration)
     {
-        Vector3 diffVector = tar - pos;
+        Vector3 diffVector = target - pos;
         var diffLength = diffVector.magnitude;
         diffVector.Normalize();
         var counter = 0f;
-        while (counter < dur)
+        while (counter < duration)
         {
-            var moveAmount = Time.deltaTime * diffLength / dur;
+            var moveAmount = Time.deltaTime * diffLength / duration;
             pos += diffVector * moveAmount;
             counter += Time.deltaTime;
             yield return null;

@@ -55,15 +55,15 @@ public class WorldScoreDefine : MonoBehaviour
         StartCoroutine(GetAvata(data.id));
     }
 
-    private string CleanText(string arg)
+    private string CleanText(string text)
     {
         try
         {
-            return Regex.Replace(arg, "[^0-9a-zA-Z]+", string.Empty);
+            return Regex.Replace(text, "[^0-9a-zA-Z]+", string.Empty);
         }
         catch
         {
-            return arg;
+            return text;
         }
     }
     private IEnumerator GetAvata(long id)
