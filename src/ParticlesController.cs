@@ -6,7 +6,6 @@ public class ParticlesController : MonoBehaviour
 {
 
     private ParticleSystem particle;
-    private int num;
     public GameObject par;
     public Color32[] color;
     /// <summary>
