@@ -74,15 +74,19 @@ public abstract class GameTest : IDisposable
 
     protected static string Show() => Commands.Run("show");
 
-    /// <summary>Steps frames until done holds, for at most the given game seconds and 20 s of clock.</summary>
-    protected static void Until(Func<bool> done, float seconds = 30)
+    /// <summary>
+    /// Steps frames until done holds, for at most the given game seconds and 20 s of clock. Paced, the
+    /// frames follow the clock as in the host, so that a download or file read that done waits on keeps up.
+    /// </summary>
+    protected static void Until(Func<bool> done, float seconds = 30, bool paced = false)
     {
         var clock = Stopwatch.StartNew();
         for (int frame = 0; !done(); frame++)
         {
             Assert.True(frame < seconds / Engine.FrameTime && clock.Elapsed.TotalSeconds < 20, "timed out");
             Engine.Step();
-            if (frame % 10 == 0) Thread.Sleep(1);
+            if (paced) Thread.Sleep(Math.Max(0, (int)((frame + 1) * Engine.FrameTime * 1000 - clock.ElapsedMilliseconds)));
+            else if (frame % 10 == 0) Thread.Sleep(1);
         }
     }
 

@@ -465,12 +465,10 @@ public class MenuTests : GameTest, IDisposable
         Start();
         Wait(5.9f);
         Assert.False(Directory.Exists(Path.Combine(Data, "Data/Songs/MP3")) && Directory.GetFiles(Path.Combine(Data, "Data/Songs/MP3")).Any());
-        Wait(1);
-        foreach (var song in new[] { "JustBe", "Accomplishments", "Trap_To_The_Future" })
-        {
-            Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Resources/Music", song + ".mp3")), File.ReadAllBytes(Path.Combine(Data, "Data/Songs/MP3", song + ".mp3")));
-            Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/MusicData", song + ".json")), File.ReadAllText(Path.Combine(Data, "Data/Songs/Json", song + ".json")));
-        }
+        static bool Same(string bundled, string copy) => File.Exists(copy) && File.ReadAllBytes(bundled).SequenceEqual(File.ReadAllBytes(copy));
+        Until(() => new[] { "JustBe", "Accomplishments", "Trap_To_The_Future" }.All(song =>
+            Same(Path.Combine(AppContext.BaseDirectory, "Resources/Music", song + ".mp3"), Path.Combine(Data, "Data/Songs/MP3", song + ".mp3")) &&
+            Same(Path.Combine(AppContext.BaseDirectory, "Resources/MusicData", song + ".json"), Path.Combine(Data, "Data/Songs/Json", song + ".json"))), 5, paced: true);
 
         Directory.Delete(Path.Combine(Data, "Data"), true);
         Start();
@@ -484,6 +482,8 @@ public class MenuTests : GameTest, IDisposable
         Start();
         PreLoadSongData.Instance.clips[0] = new AudioClip { name = "Missing" };
         Wait(7);
-        Assert.Equal(new[] { "Accomplishments.mp3", "Trap_To_The_Future.mp3" }, Directory.GetFiles(Path.Combine(Data, "Data/Songs/MP3")).Select(Path.GetFileName).Order());
+        string[] Copied() => Directory.GetFiles(Path.Combine(Data, "Data/Songs/MP3")).Select(Path.GetFileName).Order().ToArray();
+        Until(() => Copied().Length == 2, 5, paced: true);
+        Assert.Equal(new[] { "Accomplishments.mp3", "Trap_To_The_Future.mp3" }, Copied());
     }
 }

@@ -112,7 +112,7 @@ public class ServerTests : GameTest
 
         Assert.Equal(SceneUI.Downloading, Screen);
         Assert.Matches(@"^Downloading \.\.\. \d+ %$", Text("Downloading/progress"));
-        Until(() => Screen == SceneUI.Game, 20);
+        Until(() => Screen == SceneUI.Game, 20, paced: true);
         Assert.True(File.Exists(Path.Combine(Data, "Data/Songs/MP3/Neon_Nights.mp3")));
         Assert.Equal(File.ReadAllText(Path.Combine(Catalogue, "Songs/Neon_Nights.json")), File.ReadAllText(Path.Combine(Data, "Data/Songs/Json/Neon_Nights.json")));
         var saved = Saved<UserData>("UserData.json");
@@ -131,7 +131,7 @@ public class ServerTests : GameTest
         Thread.Sleep(1000);
         // the download's events wait for the loop, as on Unity's main thread
         Assert.True(Singleton<AWSController>.Instance.downloadingMp3 && Singleton<AWSController>.Instance.downloadingJson);
-        Until(() => !Singleton<AWSController>.Instance.downloadingMp3 && !Singleton<AWSController>.Instance.downloadingJson, 20);
+        Until(() => !Singleton<AWSController>.Instance.downloadingMp3 && !Singleton<AWSController>.Instance.downloadingJson, 20, paced: true);
         Wait(0.1f);
 
         Assert.Equal(SceneUI.Menu, Screen);
@@ -177,13 +177,13 @@ public class ServerTests : GameTest
                 Assert.Equal(SceneUI.Downloading, Screen);
                 Do("net off");
             }
-            Until(() => Screen != SceneUI.Downloading, 20);
+            Until(() => Screen != SceneUI.Downloading, 20, paced: true);
             Assert.Equal("Error, Try Again Later", Text("AWSNotify/Text"));
         }
         if (stalled)
         {
             Release(slowFile);
-            Until(() => !Singleton<AWSController>.Instance.downloadingMp3, 20);
+            Until(() => !Singleton<AWSController>.Instance.downloadingMp3, 20, paced: true);
             Wait(0.1f);
         }
 
@@ -202,7 +202,7 @@ public class ServerTests : GameTest
         Start();
         Wait(9);
         Do("click nBtnRanking");
-        Until(() => WorldRows().Length > 0);
+        Until(() => WorldRows().Length > 0, paced: true);
 
         Assert.Equal(new[] { "LinhTran 385", "MarcoRossi 310", "AikoSato 242", "DavidMiller 156", "SaraLopez 64" }, WorldRows());
         Assert.Equal(new[] { "<Gold>", "<Silver>", "<Bronze>", "4", "5" }, WorldRanks());
@@ -221,7 +221,7 @@ public class ServerTests : GameTest
         Singleton<DreamloController>.Instance.dreamloWebserviceURL = Server.Url + "board/";
         Wait(9);
         Do("click nBtnRanking");
-        Until(() => WorldRows().Length > 0);
+        Until(() => WorldRows().Length > 0, paced: true);
 
         Assert.Equal(new[] { "Top 900", "Odd 70", "Mid 50", "Low 12", "Bad 0" }, WorldRows());
         Assert.Equal(new[] { "<Gold>", "<Silver>", "<Bronze>", "4", "5" }, WorldRanks());
@@ -245,7 +245,7 @@ public class ServerTests : GameTest
         Wait(9);
         Do("click nBtnRanking");
         Do("click FacebookLogin");
-        Until(() => Show().Contains("FriendPlayerCell"));
+        Until(() => Show().Contains("FriendPlayerCell"), paced: true);
 
         var saved = Saved<UserData>("UserData.json");
         Assert.Equal((Sara, "Sara Lopez"), (saved.userID, saved.userName));
@@ -259,7 +259,7 @@ public class ServerTests : GameTest
         Session();
         Wait(9);
         Do("click nBtnRanking");
-        Until(() => Show().Contains("FriendPlayerCell"));
+        Until(() => Show().Contains("FriendPlayerCell"), paced: true);
     }
 
     [Fact]
@@ -290,7 +290,7 @@ public class ServerTests : GameTest
         Play(() => GameSetting.EndlessMode, 30);
         Play(() => Piano.panelRewind.activeSelf, 40, miss: n => true);
         Do("click btnCloseRewind");
-        Until(() => Get("lb/public/pipe/1").StartsWith("Sara Lopez|"), 5);
+        Until(() => Get("lb/public/pipe/1").StartsWith("Sara Lopez|"), 5, paced: true);
 
         Assert.True(Piano.panelGamewin.activeSelf);
         int best = Saved<UserData>("UserData.json").songList[0].highScore;
